@@ -40,27 +40,27 @@ public class NewHeroPopup : MonoBehaviour {
 		this.heroFrame.sprite = HeroDB.GetHeroFrame(1);
 
 		switch (resourceID) {
-			case HeroData.RESOURCE_FOOD_ID:
+			case HeroDetailsItem.RESOURCE_FOOD:
 				this.heroPortrait.sprite = am.resourceFoodPhoto;
 				break;
 
-			case HeroData.RESOURCE_MATERIALS_ID:
+			case HeroDetailsItem.RESOURCE_MATERIALS:
 				this.heroPortrait.sprite = am.resourceMaterialsPhoto;
 				break;
 
-			case HeroData.RESOURCE_BLUE_RADIO_ID:
+			case HeroDetailsItem.RESOURCE_BLUE_RADIO:
 				this.heroPortrait.sprite = am.resourceBlueRadioPhoto;
 				break;
 
-			case HeroData.RESOURCE_GOLD_RADIO_ID:
+			case HeroDetailsItem.RESOURCE_GOLDEN_RADIO:
 				this.heroPortrait.sprite = am.resourceGoldRadioPhoto;
 				break;
 
-			case HeroData.RESOURCE_BASIC_RADIO_ID:
+			case HeroDetailsItem.RESOURCE_BASIC_RADIO:
 				this.heroPortrait.sprite = am.resourceBasicRadioPhoto;
 				break;
 
-			case HeroData.RESOURCE_GAS_ID:
+			case HeroDetailsItem.RESOURCE_3_GAS:
 				this.heroPortrait.sprite = am.resourceGasPhoto;
 				break;
 		}
@@ -102,16 +102,16 @@ public class NewHeroPopup : MonoBehaviour {
 		double resultXP;
 
 		switch (heroID) {
-			case HeroData.RESOURCE_FOOD_ID:
-			case HeroData.RESOURCE_MATERIALS_ID:
-			case HeroData.RESOURCE_BLUE_RADIO_ID:
-			case HeroData.RESOURCE_GOLD_RADIO_ID:
-			case HeroData.RESOURCE_BASIC_RADIO_ID:
-			case HeroData.RESOURCE_GAS_ID:
+			case HeroDetailsItem.RESOURCE_FOOD:
+			case HeroDetailsItem.RESOURCE_MATERIALS:
+			case HeroDetailsItem.RESOURCE_BLUE_RADIO:
+			case HeroDetailsItem.RESOURCE_GOLDEN_RADIO:
+			case HeroDetailsItem.RESOURCE_BASIC_RADIO:
+			case HeroDetailsItem.RESOURCE_3_GAS:
 				SetResourceID((int)heroID);
 				return;
 
-			case HeroData.RESOURCE_DOG_TAGS_ID:
+			case HeroDetailsItem.RESOURCE_DOG_TAGS:
 				SetResourceDogTags(xpGained);
 				return;
 
@@ -166,7 +166,7 @@ public class NewHeroPopup : MonoBehaviour {
 
 		switch (heroData.rarity) {
 			case HeroData.RARITY_COMMON:
-			case HeroData.RARITY_BASIC:
+			case HeroData.RARITY_RESOURCE:
 				this.rarityText.color = SurvivorData.RARITY_COLOR_COMMON;
 
 				halo.color = SurvivorData.RARITY_COLOR_COMMON;
@@ -190,7 +190,7 @@ public class NewHeroPopup : MonoBehaviour {
 
 				break;
 
-			case HeroData.RARITY_HEROIC:
+			case HeroData.RARITY_LEGENDARY:
 				this.rarityText.color = SurvivorData.RARITY_COLOR_HEROIC;
 
 				halo.color = SurvivorData.RARITY_COLOR_HEROIC;

@@ -123,10 +123,10 @@ public class PackDetailsScript : MonoBehaviour {
 					heroPortraits[i+4].SetHeroID(heroIDs[i]);
 				}
 
-				heroPortraits[8].SetHeroID(HeroData.RESOURCE_FOOD_ID);
-				heroPortraits[9].SetHeroID(HeroData.RESOURCE_MATERIALS_ID);
-				heroPortraits[10].SetHeroID(HeroData.RESOURCE_BLUE_RADIO_ID);
-				heroPortraits[11].SetHeroID(HeroData.RESOURCE_GAS_ID);
+				heroPortraits[8].SetHeroID(HeroDetailsItem.RESOURCE_FOOD);
+				heroPortraits[9].SetHeroID(HeroDetailsItem.RESOURCE_MATERIALS);
+				heroPortraits[10].SetHeroID(HeroDetailsItem.RESOURCE_BLUE_RADIO);
+				heroPortraits[11].SetHeroID(HeroDetailsItem.RESOURCE_3_GAS);
 
 				break;
 
@@ -187,7 +187,7 @@ public class PackDetailsScript : MonoBehaviour {
 				eliteOptions.SetActive(false);
 				superOptions.SetActive(true);
 
-				heroIDs = heroDb.GetPackHeroes(packID, HeroData.RARITY_HEROIC);
+				heroIDs = heroDb.GetPackHeroes(packID, HeroData.RARITY_LEGENDARY);
 
 				// heroic heroes
 				for (int i = 0; i < 4; i++) {
@@ -213,7 +213,7 @@ public class PackDetailsScript : MonoBehaviour {
 	}
 
 	public void Show() {
-		tweenHandler.transition = TweenHandler.TRANS_EASE_OUT;
+		tweenHandler.transition = 1;
 		tweenHandler.moveDuration = 0.25f;
 
 		tweenHandler.DisplacePos(0, -200);

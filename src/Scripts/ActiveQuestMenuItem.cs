@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 using SimpleJSON;
 
-using Shade;
 
 public class ActiveQuestMenuItem : MonoBehaviour {
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Shade;
 using SimpleJSON;
 
 public class AvailableQuestMenuItem : MonoBehaviour {

@@ -36,7 +36,7 @@ public class ItemDropScript : MonoBehaviour {
 
 		tweenHandler.SetPos (posX, posY);
 		tweenHandler.SetScale (0, 0, 0);
-		tweenHandler.SetTargetScale (1, 1, 0.25f);
+		tweenHandler.SetTargetScale (1, 1, 1, 0.25f);
 		tweenHandler.SetTargetPos (posX, posY + 50);
 		tweenHandler.moveDuration = 0.5f;
 		tweenHandler.transition = 3;
@@ -55,7 +55,7 @@ public class ItemDropScript : MonoBehaviour {
 
 		tweenHandler.SetPos (posX, posY);
 		tweenHandler.SetScale (0, 0, 0);
-		tweenHandler.SetTargetScale (scale, scale, moveDuration);
+		tweenHandler.SetTargetScale (scale, scale, scale, moveDuration);
 		tweenHandler.SetTargetPos (posX, posY + deltaY);
 		tweenHandler.moveDuration = moveDuration;
 		tweenHandler.transition = 3;

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 
 using SimpleJSON;
 
-using Shade;
 
 public class QuestMapEventSceneScript : MonoBehaviour 
 {

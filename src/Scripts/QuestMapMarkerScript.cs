@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Shade;
 using SimpleJSON;
 
 public class QuestMapMarkerScript : MonoBehaviour 

@@ -445,16 +445,16 @@ public class ActiveQuestData
         switch (classType)
         {
             case (int)SurvivorClass.SCAVENGER:
-                return 10104;
+                return 10105;
 
             case (int)SurvivorClass.GUARDIAN:
-                return 10103;
-
-            case (int)SurvivorClass.BUILDER:
                 return 10102;
 
+            case (int)SurvivorClass.BUILDER:
+                return 10103;
+
             case (int)SurvivorClass.HARVESTER:
-                return 10105;
+                return 10104;
 
             default:
                 return 10101;

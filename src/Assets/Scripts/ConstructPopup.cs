@@ -157,7 +157,7 @@ public class ConstructPopup : MonoBehaviour {
 		rt.offsetMax = new Vector2 (0.0f, 0.0f);
 		rt.offsetMin = new Vector2 (0.0f, 0.0f);
 
-		tweenHandler.transition = TweenHandler.TRANSITIONS.ELASTIC_OUT;
+		tweenHandler.transition = 4;
 		tweenHandler.SetScale (0.0f, 0.0f, 0.0f);
 		tweenHandler.SetTargetScale (1.0f, 1.0f, 1.0f, 0.25f);
 		
@@ -172,7 +172,7 @@ public class ConstructPopup : MonoBehaviour {
 
 	public void OnClose() {
 		AssetManager.PlayClickSFX();
-		tweenHandler.transition = TweenHandler.TRANSITIONS.LINEAR_TO_ZERO;
+		tweenHandler.transition = 2;
 		tweenHandler.SetTargetScale (0.0f, 0.0f, 0.0f, 0.25f);
 		tweenHandler.onCompleteCallback = new TweenHandler.OnTweenHandlerComplete(HideUI);
 	}

@@ -2484,7 +2484,7 @@ public class MainThread : MonoBehaviour {
 
     public string GetNextSurvivorID(int roomID)
     {
-        if (!this.allRoomData.ContainsKey(roomID)) { return "0-1"; } // unlocked new room
+        if (!this.allRoomData.ContainsKey(roomID)) { return roomID + ":0"; } // unlocked new room
         string result = allRoomData[roomID].GetNextSurvivorID();
         allRoomData[roomID].IncrementSurvivorID();
         return result;

@@ -230,23 +230,23 @@ public class RoomData {
         BuildingData building = BuildingDB.GetInstance().GetBuildingData(buildingID);
         switch (building.levelUpBonusType)
         {
-            case BuildingData.LevelBonusTypes.None: break;
-            case BuildingData.LevelBonusTypes.MaxLevel: maxSurvivorLevelBonus += building.GetBonusProduce(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.FoodPerMinute: allSurvivorFoodBonusPercent += building.GetBonusProduceFood(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.HarvesterFoodPerMinute: harvesterFoodBonusPercent += building.GetBonusProduceFood(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.MaterialsPerMinute: allSurvivorMaterialBonusPercent += building.GetBonusProduceMaterials(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.BuilderMaterialsPerMinute: builderMaterialBonusPercent += building.GetBonusProduceMaterials(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.GuardianAttackPower: guardianAPBonusPercent += building.GetBonusProduceAttackPower(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.AttackPower: apBonusPercent += building.GetBonusProduceAttackPower(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.ScavengerSpyPower: scavengerSPBonusPercent +=building.GetBonusProduceSpyPower(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.SpyPower: spBonusPercent +=building.GetBonusProduceSpyPower(buildingLevel); break;
-            case BuildingData.LevelBonusTypes.Storage: totalStorage +=building.GetBonusProduceStorage(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_NONE: break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_MAX_SURVIVOR_LEVEL: maxSurvivorLevelBonus += building.GetBonusProduce(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_ALL_SURVIVOR_FOOD_PER_MINUTE: allSurvivorFoodBonusPercent += building.GetBonusProduceFood(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_HARVESTER_FOOD_PER_MINUTE: harvesterFoodBonusPercent += building.GetBonusProduceFood(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_ALL_SURVIVOR_MATERIAL_PER_MINUTE: allSurvivorMaterialBonusPercent += building.GetBonusProduceMaterials(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_BUILDER_MATERIAL_PER_MINUTE: builderMaterialBonusPercent += building.GetBonusProduceMaterials(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_GUARDIAN_AP: guardianAPBonusPercent += building.GetBonusProduceAttackPower(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_AP: apBonusPercent += building.GetBonusProduceAttackPower(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_SCAVENGER_SP: scavengerSPBonusPercent +=building.GetBonusProduceSpyPower(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_SP: spBonusPercent +=building.GetBonusProduceSpyPower(buildingLevel); break;
+            case BuildingData.LEVEL_UP_BONUS_TYPE_STORAGE: totalStorage +=building.GetBonusProduceStorage(buildingLevel); break;
         }
         switch (building.buildingPower)
         {
-            case BuildingData.BuildingPowers.None: break;
-            case BuildingData.BuildingPowers.BonusPop1: bonusPopulation += 2; break;
-            case BuildingData.BuildingPowers.BonusPop2: bonusPopulation += 3; break;
+            case BuildingData.POWER_NONE: break;
+            case BuildingData.POWER_PLUS_2_POPULATION: bonusPopulation += 2; break;
+            case BuildingData.POWER_PLUS_3_POPULATION: bonusPopulation += 3; break;
         }
     }
 

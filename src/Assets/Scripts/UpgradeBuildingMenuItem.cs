@@ -103,7 +103,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 		levelText.text = "Lv." + buildingLevel;
 
 		// passive building - can't upgrade this way
-		if (buildingData.levelUpBonusType == BuildingData.TYPE_NOTHING) {
+		if (buildingData.levelUpBonusType == BuildingData.LEVEL_UP_BONUS_TYPE_NONE) {
 			bonusIcon.gameObject.SetActive(false);
 			costText.text = "REPLACE";
 			buildingDescText.text = buildingData.description;
@@ -240,7 +240,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 			if (currentRoom.upgradeBuildingPanel.IsConstructionAvailable()) {
 
 				// is this an unreplaced Community Center
-				if ( buildingData.levelUpBonusType == BuildingData.TYPE_NOTHING && tile.GetBuildingIDReplace() == 0) {
+				if ( buildingData.levelUpBonusType == BuildingData.LEVEL_UP_BONUS_TYPE_NONE && tile.GetBuildingIDReplace() == 0) {
 					AssetManager.PlayClickSFX();
 					mainThread.GetCurrentRoom().ShowConstructPopup( tile );
 				}
@@ -382,7 +382,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 		switch (buildingData.levelUpBonusType) {
 			
 			// level up
-		case BuildingData.TYPE_UPGRADE_LEVEL_UP:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_MAX_SURVIVOR_LEVEL:
 			bonusIcon.gameObject.SetActive(true);
 			bonusIcon.sprite = assetManager.iconLevelUp;
 			bonusText.color = UpgradeSurvivorMenuItem.LEVELUP_COLOR_NORMAL;
@@ -394,8 +394,8 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 			break;
 			
 			// food
-		case BuildingData.TYPE_UPGRADE_PRODUCE_FOOD:
-		case BuildingData.TYPE_UPGRADE_PRODUCE_ALL:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_HARVESTER_FOOD_PER_MINUTE:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_ALL_SURVIVOR_FOOD_PER_MINUTE:
 			bonusIcon.gameObject.SetActive(true);
 			bonusIcon.sprite = assetManager.iconFood;
 			bonusText.color = UpgradeSurvivorMenuItem.FOOD_COLOR_NORMAL;
@@ -407,8 +407,8 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 			break;
 			
 			// material
-		case BuildingData.TYPE_UPGRADE_PRODUCE_MATERIAL:
-		case BuildingData.TYPE_UPGRADE_PRODUCE_MATERIAL_PRIMARY:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_ALL_SURVIVOR_MATERIAL_PER_MINUTE:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_BUILDER_MATERIAL_PER_MINUTE:
 			bonusIcon.gameObject.SetActive(true);
 			bonusIcon.sprite = assetManager.iconMaterial;
 			bonusText.color = UpgradeSurvivorMenuItem.MATERIALS_COLOR_NORMAL;
@@ -420,7 +420,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 			break;
 			
 			// storage
-		case BuildingData.TYPE_UPGRADE_STORAGE_ALL:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_STORAGE:
 			bonusIcon.gameObject.SetActive(true);
 			bonusIcon.sprite = assetManager.iconStorage;
 			bonusText.color = UpgradeSurvivorMenuItem.STORAGE_COLOR_NORMAL;
@@ -432,8 +432,8 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 			break;
 			
 			// ap
-		case BuildingData.TYPE_UPGRADE_PRODUCE_AP:
-		case BuildingData.TYPE_UPGRADE_PRODUCE_AP_SECONDARY:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_AP:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_GUARDIAN_AP:
 			bonusIcon.gameObject.SetActive(true);
 			bonusIcon.sprite = assetManager.iconAP;
 			bonusText.color = UpgradeSurvivorMenuItem.AP_COLOR_NORMAL;
@@ -445,8 +445,8 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 			break;
 			
 			// sp
-		case BuildingData.TYPE_UPGRADE_PRODUCE_SP:
-		case BuildingData.TYPE_UPGRADE_PRODUCE_SP_SECONDARY:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_SP:
+		case BuildingData.LEVEL_UP_BONUS_TYPE_SCAVENGER_SP:
 			bonusIcon.gameObject.SetActive(true);
 			bonusIcon.sprite = assetManager.iconSpy;
 			bonusText.color = UpgradeSurvivorMenuItem.SP_COLOR_NORMAL;

@@ -38,7 +38,7 @@ public class TextDropScript : MonoBehaviour
         tweenHandler.SetScale(1f, 1f, 1f);
         tweenHandler.SetTargetPos(posX, posY - 30);
         tweenHandler.moveDuration = 0.25f;
-        tweenHandler.transition = TweenHandler.Transition.BACK;
+        tweenHandler.transition = 3;
         tweenHandler.onCompleteCallback = new TweenHandler.OnTweenHandlerComplete(this.FadeOut);
         this.gameObject.SetActive(true);
     }

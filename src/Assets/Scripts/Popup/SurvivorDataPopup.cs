@@ -128,7 +128,7 @@ public class SurvivorDataPopup : MonoBehaviour
         rectTransform.offsetMax = new Vector2(0, 0);
         rectTransform.offsetMin = new Vector2(0, 0);
 
-        tweenHandler.transition = TweenHandler.Transition.BOUNCE;
+        tweenHandler.transition = 4;
         tweenHandler.SetScale(0, 0, 0);
         tweenHandler.SetTargetScale(1, 1, 1, 0.25f);
         this.gameObject.SetActive(true);
@@ -142,7 +142,7 @@ public class SurvivorDataPopup : MonoBehaviour
 
     public void OnClose() {
         AssetManager.PlayClickSFX();
-        tweenHandler.transition = TweenHandler.Transition.FORWARD;
+        tweenHandler.transition = 2;
         tweenHandler.SetTargetScale(0, 0, 0, 0.25f);
         tweenHandler.onCompleteCallback = new TweenHandler.OnTweenHandlerComplete(HideUI);
     }

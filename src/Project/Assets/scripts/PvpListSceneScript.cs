@@ -230,7 +230,7 @@ public class PvpListSceneScript : MonoBehaviour
         playerPortraitFrame.sprite = HeroDB.GetHeroFrame(heroData1.rarity);
         playerPortraitLevelBg.sprite = HeroDB.GetHeroLevelBg(heroData1.rarity);
         playerPortraitImage.sprite = HeroDB.GetHeroPortrait(tData.heroID1);
-        playerPortraitHeroLevel.text = "" + HeroData.GetHeroLevel(Mathf.Max(1f, mainThread.GetHeroXp(tData.heroID1)));
+        playerPortraitHeroLevel.text = "" + HeroData.GetHeroLevel(Math.Max(1d, mainThread.GetHeroXp(tData.heroID1)));
 
         totalBattlePointsText.text = "" + MainThread.formatLongCurrency(mainThread.GetBattlePoints());
         totalGemsText.text = "" + MainThread.formatLongCurrency(mainThread.GetGems());

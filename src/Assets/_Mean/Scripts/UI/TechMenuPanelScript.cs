@@ -106,7 +106,7 @@ public class TechMenuPanelScript : MonoBehaviour {
 		
 		SetClassType(0);
 		
-		descriptionObjTweenHandler.transition = TweenHandler.EaseType.OutBack;
+		descriptionObjTweenHandler.transition = 1;
 		descriptionObjTweenHandler.moveDuration = 0.25f;
 		descriptionObjTweenHandler.SetToOrigPos();
 		descriptionObjTweenHandler.DisplacePos(0,200);
@@ -138,7 +138,7 @@ public class TechMenuPanelScript : MonoBehaviour {
 		scrollCanvasTweenHandler.Stop();
 		scrollCanvasTweenHandler.SetDelay(0.15f);
 		scrollCanvasTweenHandler.SetToOrigPos();
-		scrollCanvasTweenHandler.transition = TweenHandler.EaseType.OutBack;
+		scrollCanvasTweenHandler.transition = 1;
 		scrollCanvasTweenHandler.moveDuration = 0.5f;
 		scrollCanvasTweenHandler.SetAlpha(0.0f);
 		scrollCanvasTweenHandler.SetTargetAlpha(1.0f, 0.25f);

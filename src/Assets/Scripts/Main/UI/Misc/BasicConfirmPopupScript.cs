@@ -44,7 +44,7 @@ public class BasicConfirmPopupScript : MonoBehaviour {
 		}
 	}
 
-	public void Show(BasicConfirmPopupCallback onConfirmCallback, BasicConfirmPopupCallback onDeclineCallback, BasicConfirmPopupCallback onCancelCallback) {
+	public void Show(BasicConfirmPopupCallback onConfirmCallback, BasicConfirmPopupCallback onDeclineCallback = null, BasicConfirmPopupCallback onCancelCallback = null) {
 		Init();
 
 		this.onConfirmCallback = onConfirmCallback;

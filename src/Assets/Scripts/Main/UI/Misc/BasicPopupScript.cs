@@ -72,7 +72,7 @@ public class BasicPopupScript : MonoBehaviour {
 		}
 	}
 
-	public void Show(BasicPopupCallback onCloseCallback, DontShowCallback onDontShowCallback) {
+	public void Show(BasicPopupCallback onCloseCallback = null, DontShowCallback onDontShowCallback = null) {
 		Init();
 
 		this.onCloseCallback = onCloseCallback;

@@ -144,7 +144,7 @@ public class DailyRewardPopup : MonoBehaviour {
 		rt.offsetMax = new Vector2 (0, 0);
 		rt.offsetMin = new Vector2 (0, 0);
 		
-		tweenHandler.transition = TweenHandler.Transition.SCALE;
+		tweenHandler.transition = 4;
 		tweenHandler.SetScale (0, 0, 0);
 		tweenHandler.SetTargetScale (1, 1, 1, 0.25f);
 		gameObject.SetActive (true);
@@ -156,7 +156,7 @@ public class DailyRewardPopup : MonoBehaviour {
 		if(onCloseCallback != null)
 			onCloseCallback.Invoke ();
 		
-		tweenHandler.transition = TweenHandler.Transition.SCALE_OUT;
+		tweenHandler.transition = 2;
 		tweenHandler.SetTargetScale (0, 0, 0, 0.25f);
 		tweenHandler.onCompleteCallback = new TweenHandler.OnTweenHandlerComplete (HideUI);
 	}

@@ -1,0 +1,204 @@
+// Stands in for the game's Unity scenes (.unity files): for each scene the code loads, its root objects, the game
+// components they carry, the tagged objects the code finds, and the few values the editor set. The engine's
+// placeholders fill every other inspector field.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static class SceneTable
+	{
+		public static void Register()
+		{
+			var t = SceneManager.sceneTable;
+			t["LoadingScene"] = Loading;
+			t["LoadAutosaveScene"] = () => Add<LoadAutosaveScript>("LoadAutosaveScene");
+			t["RoomScene"] = Room;
+			t["QuestScene"] = () => Hide(Add<ExploreScript>("QuestScene"), "questSuccessPopup", "miniNarratorTalk", "handPointer1", "handPointer2");
+			t["TechScene"] = Tech;
+			t["TokenScene"] = Tokens;
+			t["HeroesScene"] = Heroes;
+			t["PvpListScene"] = PvpList;
+			t["PvpDuelScene"] = () => Add<DuelSceneScript>("PvpDuelScene");
+			t["GatherEventScene"] = GatherEvent;
+			t["MiniEventScene"] = MiniEvent;
+			t["QuestMapEventScene"] = QuestMapEvent;
+			t["ShopScene"] = Shop;
+			t["MoreOptionsScene"] = MoreOptions;
+		}
+
+		static GameObject Obj(string name, GameObject parent = null, bool active = true)
+		{
+			GameObject g = new GameObject(name);
+			if (parent != null) g.transform.SetParent(parent.transform);
+			g.SetActive(active);
+			return g;
+		}
+
+		static T Add<T>(string name, GameObject parent = null, bool active = true) where T : Component
+		{
+			return Obj(name, parent, active).AddComponent<T>();
+		}
+
+		// Fields whose object starts hidden in the scene.
+		static void Hide(Component c, params string[] fields)
+		{
+			foreach (string f in fields)
+			{
+				FieldInfo fi = c.GetType().GetField(f);
+				GameObject g = Obj(f, c.gameObject, false);
+				fi.SetValue(c, fi.FieldType == typeof(GameObject) ? g : g.AddComponent(fi.FieldType));
+			}
+		}
+
+		static void Loading()
+		{
+			Add<GameDataScript>("GameData");
+			Add<BGMManager>("BGMManager");
+			Add<AssetManager>("AssetManager");
+			Hide(Add<MainThread>("MainThread"), "loadingScreen");
+			Add<LoadingSceneScript>("LoadingScene");
+		}
+
+		static void Room()
+		{
+			GameObject g = Add<RoomScript>("RoomScene").gameObject;
+			Add<UpgradeSurvivorMenuPanel>("upgradeSurvivorPanel", g, false);
+			Add<UpgradeBuildingMenuPanel>("upgradeBuildingPanel", g, false);
+			Add<TutorialScript>("tutorial", g, false);
+			Add<SaleNoticeButtonScript>("saleEventButton", g);
+			Add<PvpEventNoticeButtonScript>("pvpEventButton", g);
+			Add<RandomEventNoticeButtonScript>("randomEventButton", g);
+			Add<MiniEventNoticeButtonScript>("miniEventButton", g);
+			Add<BoosterButtonScript>("boosterButton", g);
+			Add<QuestsOverButtonScript>("questsOverButton", g);
+		}
+
+		static void Tech()
+		{
+			GameObject g = Add<TechMenuPanelScript>("TechScene").gameObject;
+			for (int i = 1; i <= 14; i++)
+			{
+				TechMenuItemScript item = Add<TechMenuItemScript>("techItem" + i, g);
+				item.techIndex = i;
+				item.gameObject.tag = "TechMenuItem";
+			}
+		}
+
+		static void Tokens()
+		{
+			TokenSceneScript s = Add<TokenSceneScript>("TokenScene");
+			s.packList = Obj("packList", s.gameObject);
+			Add<PackDetailsScript>("packDetails", s.gameObject, false);
+			int n = 0;
+			HeroPackButton Pack(string name, int id)
+			{
+				HeroPackButton b = Add<HeroPackButton>(name, s.packList);
+				b.heroPackID = id;
+				b.delay = n++;
+				return b;
+			}
+			s.pack0 = Pack("pack0", 0);
+			s.limitedPack = Pack("limitedPack", 11);
+			s.pack1 = Pack("pack1", 1);
+			s.pack2 = Pack("pack2", 2);
+			s.pack3 = Pack("pack3", 3);
+			s.pack4 = Pack("pack4", 4);
+			s.pack9 = Pack("pack9", 9);
+			s.pack10 = Pack("pack10", 10);
+		}
+
+		static void Heroes()
+		{
+			HeroSceneScript s = Add<HeroSceneScript>("HeroesScene");
+			Add<HeroAssignPopup>("heroAssignPopup", s.gameObject, false);
+			s.hero1 = Add<HeroTeamMemberItem>("hero1", s.gameObject);
+			s.hero2 = Add<HeroTeamMemberItem>("hero2", s.gameObject);
+			s.hero3 = Add<HeroTeamMemberItem>("hero3", s.gameObject);
+			s.hero4 = Add<HeroTeamMemberItem>("hero4", s.gameObject);
+		}
+
+		// The nickname popup and its title panel share the one input field.
+		static InputField Nickname(GameObject g)
+		{
+			NewUsernamePopupScript p = Add<NewUsernamePopupScript>("newUsernamePopup", g, false);
+			return p.usernameInput = Add<InputField>("usernameInput", p.gameObject);
+		}
+
+		static void PvpList()
+		{
+			GameObject g = Add<PvpListSceneScript>("PvpListScene").gameObject;
+			PvpTitleScript title = Add<PvpTitleScript>("titlePanel", g, false);
+			Add<PvpTargetListScript>("currentListPanel", g);
+			Add<PvpRewardsListScript>("rewardsListPanels", g, false);
+			title.usernameInput = Nickname(g);
+		}
+
+		static void GatherEvent()
+		{
+			GameObject g = Add<GatherEventSceneScript>("GatherEventScene").gameObject;
+			GatherEventTitleScript title = Add<GatherEventTitleScript>("titlePanel", g, false);
+			Add<GatherEventExchangePanelScript>("exchangePanel", g, false);
+			Add<GatherEventRewardsListScript>("rewardsListPanels", g, false);
+			title.usernameInput = Nickname(g);
+		}
+
+		static void MiniEvent()
+		{
+			MiniEventSceneScript s = Add<MiniEventSceneScript>("MiniEventScene");
+			s.pointMarker1 = Add<MiniEventPointMarkerScript>("pointMarker1", s.gameObject);
+			s.pointMarker2 = Add<MiniEventPointMarkerScript>("pointMarker2", s.gameObject);
+			s.pointMarker3 = Add<MiniEventPointMarkerScript>("pointMarker3", s.gameObject);
+			Hide(s, "eventGetHeroesExchangePanel", "eventMissionsExchangePanel", "eventToolsExchangePanel",
+				"eventBuildersExchangePanel", "eventRadioCallsExchangePanel", "progressBarAnimator");
+		}
+
+		static void QuestMapEvent()
+		{
+			QuestMapEventSceneScript s = Add<QuestMapEventSceneScript>("QuestMapEventScene");
+			Add<QuestMapEventRewardsListScript>("rewardsListPanels", s.gameObject, false);
+			s.mainPanel = Obj("mainPanel", s.gameObject);
+			for (int i = 1; i <= QuestMapEventSceneScript.MAX_NODES + 1; i++)
+			{
+				GameObject node = Obj("node" + i, s.mainPanel);
+				node.tag = "QuestMapNode";
+				node.transform.localPosition = new Vector3(i % 2 == 0 ? 100 : -100, 30 * i, 0);
+			}
+			Hide(s, "instructionsPanel");
+		}
+
+		static void Shop()
+		{
+			BuyGemsPanel s = Add<BuyGemsPanel>("ShopScene");
+			BuyGemsMenuItem Item(string name, int id)
+			{
+				BuyGemsMenuItem b = Add<BuyGemsMenuItem>(name, s.gameObject);
+				b.itemID = id;
+				return b;
+			}
+			s.buyItem1 = Item("buyItem1", IapData.ITEM_GEMS_70);
+			s.buyItem2 = Item("buyItem2", IapData.ITEM_GEMS_200);
+			s.buyItem3 = Item("buyItem3", IapData.ITEM_GEMS_440);
+			s.buyItem4 = Item("buyItem4", IapData.ITEM_GEMS_1000);
+			s.buyItem5 = Item("buyItem5", IapData.ITEM_GEMS_2700);
+			s.buyItem6 = Item("buyItem6", IapData.ITEM_GEMS_6000);
+			s.specialDealButton = Add<BuyGemsMenuItem>("specialDealButton", s.gameObject);
+			s.randomDealButton = Add<RandomDealGemsMenuItem>("randomDealButton", s.gameObject);
+		}
+
+		static void MoreOptions()
+		{
+			GameObject g = Obj("MoreOptionsScene");
+			Add<MoreOptionsPanel>("moreOptionsPanel", g);
+			Add<LootPanel>("lootPanel", g, false);
+			Add<TrophyPanel>("trophyPanel", g, false);
+			Add<SoftResetPanel>("softResetPanel", g, false);
+			Add<SettingsPanel>("settingsPanel", g, false);
+			Add<UnclaimedRewardPanel>("unclaimedRewardPanel", g, false);
+			Add<InviteFriendsPanel>("inviteFriendsPanel", g, false);
+			Add<FriendListPanel>("friendsListPanel", g, false);
+		}
+	}
+}
