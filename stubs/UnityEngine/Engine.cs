@@ -33,6 +33,9 @@ namespace UnityEngine
 		{
 			frame++;
 			time += frameStep;
+			// a scene's fields are all set before any of its Awakes, hidden objects' too
+			foreach (MonoBehaviour m in Snap())
+				if (m.fresh && !m.woke && !m.destroyed) Fill(m);
 			foreach (MonoBehaviour m in Snap())
 				if (!m.woke && !m.destroyed)
 				{
