@@ -23,7 +23,8 @@ namespace Player
   set Type[#n] field text       type text into that component's InputField field
   wait seconds                  let the game run that long
   help                          this text
-  quit                          end (so does the end of input)";
+  quit                          end (so does the end of input)
+Lines starting with # are skipped.";
 
 		public static void Start()
 		{
@@ -99,7 +100,8 @@ namespace Player
 			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
 			{
 				ParameterInfo[] ps = m.GetParameters();
-				if (m.Name != method || ps.Length != a.Length && !(ps.Length > 0 && ps.Length < a.Length && ps[ps.Length - 1].ParameterType == typeof(string))) continue;
+				bool restInLast = ps.Length > 0 && ps.Length < a.Length && ps[ps.Length - 1].ParameterType == typeof(string);
+				if (m.Name != method || ps.Length != a.Length && !restInLast) continue;
 				object[] args = new object[ps.Length];
 				for (int i = 0; i < ps.Length; i++)
 				{

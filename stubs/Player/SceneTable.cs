@@ -108,6 +108,7 @@ namespace Player
 			s.pack4 = Pack("pack4", 4);
 			s.pack9 = Pack("pack9", 9);
 			s.pack10 = Pack("pack10", 10);
+			s.limitedPackExpiresText = Add<Text>("limitedPackExpiresText", s.limitedPack.gameObject);
 		}
 
 		static void Heroes()
@@ -120,10 +121,20 @@ namespace Player
 			s.hero4 = Add<HeroTeamMemberItem>("hero4", s.gameObject);
 		}
 
-		// The nickname popup and its title panel share the one input field.
-		static InputField Nickname(GameObject g)
+		// A reference left empty (None) in the editor: a destroyed object is == null, and no placeholder replaces it.
+		static T None<T>() where T : Component
+		{
+			T c = Add<T>("None");
+			Object.Destroy(c.gameObject);
+			return c;
+		}
+
+		// The nickname popup serves the one title panel of its scene and shares its input field.
+		static InputField Nickname(GameObject g, bool pvp)
 		{
 			NewUsernamePopupScript p = Add<NewUsernamePopupScript>("newUsernamePopup", g, false);
+			if (pvp) p.gatherTitle = None<GatherEventTitleScript>();
+			else p.pvpTitle = None<PvpTitleScript>();
 			return p.usernameInput = Add<InputField>("usernameInput", p.gameObject);
 		}
 
@@ -133,7 +144,7 @@ namespace Player
 			PvpTitleScript title = Add<PvpTitleScript>("titlePanel", g, false);
 			Add<PvpTargetListScript>("currentListPanel", g);
 			Add<PvpRewardsListScript>("rewardsListPanels", g, false);
-			title.usernameInput = Nickname(g);
+			title.usernameInput = Nickname(g, true);
 		}
 
 		static void GatherEvent()
@@ -142,7 +153,7 @@ namespace Player
 			GatherEventTitleScript title = Add<GatherEventTitleScript>("titlePanel", g, false);
 			Add<GatherEventExchangePanelScript>("exchangePanel", g, false);
 			Add<GatherEventRewardsListScript>("rewardsListPanels", g, false);
-			title.usernameInput = Nickname(g);
+			title.usernameInput = Nickname(g, false);
 		}
 
 		static void MiniEvent()

@@ -1,4 +1,4 @@
-// QuestData.rarity: common, uncommon, midboss, boss missions and event missions
+// QuestData.rarity: 0 common, 1 uncommon, 2 midboss, 3 boss, 10 event missions
 public enum QuestRarity
 {
     TUTORIAL = 0,
