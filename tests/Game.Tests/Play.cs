@@ -28,7 +28,7 @@ public static class Play
 			s.Key.SetValue(null, s.Value);
 			if (s.Value is IList l && !(s.Value is Array)) l.Clear();
 		}
-		string prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs.json");
+		string prefs = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + Environment.ProcessId + ".json");
 		if (!keepSave) File.Delete(prefs);
 		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", prefs);
 		PlayerPrefs.Reload();
