@@ -77,7 +77,9 @@ Lines starting with # are skipped.";
 				Text t = c as Text;
 				if (t == null || !t.gameObject.activeInHierarchy || string.IsNullOrEmpty(t.text)) continue;
 				string path = t.name;
-				for (Transform p = t.transform.parent; p != null; p = p.parent) path = p.name + "/" + path;
+				Transform r = t.transform;
+				for (Transform p = t.transform.parent; p != null; p = p.parent) { path = p.name + "/" + path; r = p; }
+				if (r.GetComponent<Canvas>() == null) continue; // Unity draws UI only under a Canvas
 				sb.Append(path).Append(": ").Append(t.text.Replace("\n", "\\n")).Append('\n');
 			}
 			return sb.ToString().TrimEnd('\n');

@@ -16,7 +16,7 @@ namespace Player
 			t["LoadingScene"] = Loading;
 			t["LoadAutosaveScene"] = () => Add<LoadAutosaveScript>("LoadAutosaveScene");
 			t["RoomScene"] = Room;
-			t["QuestScene"] = () => Hide(Add<ExploreScript>("QuestScene"), "questSuccessPopup", "miniNarratorTalk", "handPointer1", "handPointer2");
+			t["QuestScene"] = Quests;
 			t["TechScene"] = Tech;
 			t["TokenScene"] = Tokens;
 			t["HeroesScene"] = Heroes;
@@ -33,6 +33,7 @@ namespace Player
 		{
 			GameObject g = new GameObject(name);
 			if (parent != null) g.transform.SetParent(parent.transform);
+			else g.AddComponent<Canvas>();
 			g.SetActive(active);
 			return g;
 		}
@@ -67,13 +68,31 @@ namespace Player
 			GameObject g = Add<RoomScript>("RoomScene").gameObject;
 			Add<UpgradeSurvivorMenuPanel>("upgradeSurvivorPanel", g, false);
 			Add<UpgradeBuildingMenuPanel>("upgradeBuildingPanel", g, false);
-			Add<TutorialScript>("tutorial", g, false);
+			TutorialScript tut = Add<TutorialScript>("tutorial", g, false);
+			// the narrator's texts lie inside the talk bubble and the objective strip
+			tut.narratorText = Add<Text>("narratorText", tut.narratorTalk = Obj("narratorTalk", tut.gameObject));
+			tut.miniNarratorText = Add<Text>("miniNarratorText", tut.objectiveStrip = Obj("objectiveStrip", tut.gameObject));
 			Add<SaleNoticeButtonScript>("saleEventButton", g);
 			Add<PvpEventNoticeButtonScript>("pvpEventButton", g);
 			Add<RandomEventNoticeButtonScript>("randomEventButton", g);
 			Add<MiniEventNoticeButtonScript>("miniEventButton", g);
 			Add<BoosterButtonScript>("boosterButton", g);
 			Add<QuestsOverButtonScript>("questsOverButton", g);
+		}
+
+		// Each mission list lies inside its scroll view.
+		static void Quests()
+		{
+			ExploreScript s = Add<ExploreScript>("QuestScene");
+			s.currentListScrollRect = Add<ScrollRect>("currentListScrollRect", s.gameObject);
+			s.currentListCanvas = Obj("currentListCanvas", s.currentListScrollRect.gameObject);
+			s.availableQuestsScrollRect = Add<ScrollRect>("availableQuestsScrollRect", s.gameObject);
+			s.availableQuestsCanvas = Obj("availableQuestsCanvas", s.availableQuestsScrollRect.gameObject);
+			Hide(s, "questSuccessPopup", "miniNarratorTalk", "handPointer1", "handPointer2");
+			// the mission slot prefab: a running mission's details lie inside activeInfoObj
+			ActiveQuestMenuItem p = AssetManager.GetInstance().activeQuestMenuItemPrefab;
+			foreach (Component c in new Component[] { p.nameText, p.progressText, p.timeText, p.attackPowerText, p.successChanceText, p.claimButton.transform })
+				c.transform.SetParent(p.activeInfoObj.transform);
 		}
 
 		static void Tech()
@@ -138,12 +157,23 @@ namespace Player
 			return p.usernameInput = Add<InputField>("usernameInput", p.gameObject);
 		}
 
+		// An event's rewards and ranks lists: each list's canvas lies inside its scroll view, hidden with it.
+		static void Lists(Component c)
+		{
+			foreach (string l in new[] { "progressionRewardList", "rankRewardList", "leaderboardsList" })
+			{
+				ScrollRect s = Add<ScrollRect>(l + "Panel", c.gameObject);
+				c.GetType().GetField(l + "Panel").SetValue(c, s);
+				c.GetType().GetField(l + "Canvas").SetValue(c, Obj(l + "Canvas", s.gameObject));
+			}
+		}
+
 		static void PvpList()
 		{
 			GameObject g = Add<PvpListSceneScript>("PvpListScene").gameObject;
 			PvpTitleScript title = Add<PvpTitleScript>("titlePanel", g, false);
 			Add<PvpTargetListScript>("currentListPanel", g);
-			Add<PvpRewardsListScript>("rewardsListPanels", g, false);
+			Lists(Add<PvpRewardsListScript>("rewardsListPanels", g, false));
 			title.usernameInput = Nickname(g, true);
 		}
 
@@ -152,7 +182,7 @@ namespace Player
 			GameObject g = Add<GatherEventSceneScript>("GatherEventScene").gameObject;
 			GatherEventTitleScript title = Add<GatherEventTitleScript>("titlePanel", g, false);
 			Add<GatherEventExchangePanelScript>("exchangePanel", g, false);
-			Add<GatherEventRewardsListScript>("rewardsListPanels", g, false);
+			Lists(Add<GatherEventRewardsListScript>("rewardsListPanels", g, false));
 			title.usernameInput = Nickname(g, false);
 		}
 
@@ -169,7 +199,7 @@ namespace Player
 		static void QuestMapEvent()
 		{
 			QuestMapEventSceneScript s = Add<QuestMapEventSceneScript>("QuestMapEventScene");
-			Add<QuestMapEventRewardsListScript>("rewardsListPanels", s.gameObject, false);
+			Lists(Add<QuestMapEventRewardsListScript>("rewardsListPanels", s.gameObject, false));
 			s.mainPanel = Obj("mainPanel", s.gameObject);
 			for (int i = 1; i <= QuestMapEventSceneScript.MAX_NODES + 1; i++)
 			{
@@ -197,6 +227,8 @@ namespace Player
 			s.buyItem6 = Item("buyItem6", IapData.ITEM_GEMS_6000);
 			s.specialDealButton = Add<BuyGemsMenuItem>("specialDealButton", s.gameObject);
 			s.randomDealButton = Add<RandomDealGemsMenuItem>("randomDealButton", s.gameObject);
+			s.buyItemsList = Obj("buyItemsList", s.gameObject);
+			for (int i = 1; i <= 7; i++) Add<ShopMenuItem>("shopItem" + i, s.buyItemsList).shopItemID = i;
 		}
 
 		static void MoreOptions()

@@ -276,7 +276,7 @@ namespace UnityEngine
 				}
 				else if (f.Name.EndsWith("Prefab")) v = Prefab(t, f.Name);
 				else if (t == typeof(GameObject)) v = Child(m.go, f.Name);
-				else if (IsEngine(t)) v = Add(Child(m.go, f.Name), t, false);
+				else if (IsEngine(t)) v = Add(Child(Under(m, f.Name), f.Name), t, false);
 				else v = Link(m, t, f.Name);
 				f.SetValue(m, v);
 			}
@@ -290,6 +290,14 @@ namespace UnityEngine
 			prefabs[t] = p = t == typeof(GameObject) ? g : Add(g, t, false);
 			if (p is MonoBehaviour m) Fill(m);
 			return p;
+		}
+
+		// a button's text named after its GameObject field (dontShowButton, dontShowButtonText) lies under it
+		static GameObject Under(MonoBehaviour m, string name)
+		{
+			foreach (FieldInfo f in m.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+				if (name.EndsWith("Text") && name.StartsWith(f.Name) && f.GetValue(m) is GameObject g && g.name == f.Name) return g;
+			return m.go;
 		}
 
 		static GameObject Child(GameObject owner, string name)
