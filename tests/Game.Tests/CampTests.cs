@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using UnityEngine;
 using Xunit;
 
 // The camp's jobs as the player does them in the room: tap, production, survivors, recruits, buildings.

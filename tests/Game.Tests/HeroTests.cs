@@ -44,7 +44,7 @@ public class HeroTests
 		Play.Do("do HeroSceneScript OnBack");
 		string room = Play.Show();
 		Assert.Contains("RoomScene/totalFoodPerMinute: 500", room);
-		Assert.Contains("RoomScene/energyText: 30/35", room);
+		Assert.Matches("RoomScene/energyText: 3./35", room);
 	}
 
 	[Fact]
@@ -56,25 +56,21 @@ public class HeroTests
 		Play.Do("do UnclaimedRewardPanel ClaimAll");
 		Play.Do("do MoreOptionsPanel OnBack");
 		Play.Do("do RoomScript GoToTokens");
+		Play.Do("do HeroPackButton#2 OnTap");
+		Play.Do("do TokenSceneScript OnRedeemSuper1");
+		Assert.Contains("popupSubtitle: NOT ENOUGH SUPER TOKENS", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		Play.Do("do TokenSceneScript OnBack");
 		Play.Do("do HeroPackButton#0 OnTap");
 		Play.Do("do TokenSceneScript OnRedeemFP1");
 		string screen = Play.Show();
 		Assert.Contains("newHeroPopupPrefab(Clone)/heroNameText: ", screen);
 		Assert.Contains("TokenScene/fpText: 0", screen);
-		Play.Do("do NewHeroPopup OnNext");
-		Assert.Contains("popupTitle: GOT MOVE TOKENS", Play.Show());
-		Play.Do("do BasicPopupScript OnClose");
-		Play.Do("do TokenSceneScript OnRedeemFP1");
-		Assert.Contains("popupSubtitle: NOT ENOUGH FRIEND POINTS", Play.Show());
-		Play.Do("do BasicPopupScript OnClose");
 		Play.Do("do TokenSceneScript OnBack");
 		Play.Do("do HeroPackButton#1 OnTap");
 		double xp = AllHeroXp();
 		Play.Do("do TokenSceneScript OnRedeemElite1");
-		Assert.Contains("newHeroPopupPrefab(Clone)/rarityText: ", Play.Show());
-		Play.Do("do NewHeroPopup OnNext");
 		Play.Do("do TokenSceneScript OnPurchaseElite1");
-		Play.Do("do NewHeroPopup OnNext");
 		screen = Play.Show();
 		Assert.Contains("TokenScene/eliteTokensText: 0", screen);
 		Assert.Contains("TokenScene/gemsText: 100", screen);

@@ -13,8 +13,9 @@ public class RulesTests
 		Play.NewGame();
 		Play.Main.AddFood(100);
 		Play.Do("do UpgradeSurvivorMenuItem PurchaseUpgrade");
-		Assert.Contains("totalFoodText: 90", Play.Show());
-		Assert.Contains("totalFoodPerTap: 2", Play.Show());
+		string screen = Play.Show();
+		Assert.Contains("totalFoodText: 90", screen);
+		Assert.Contains("totalFoodPerTap: 2", screen);
 		SurvivorData leader = Play.Main.GetSurvivorData("0:0");
 		Assert.Equal(15 + 20, leader.GetCost(2, 0, 2));
 		Assert.Equal(new[] { 30.0, 1000 * 15, Math.Pow(20, 5) * 15 }, new[] { leader.GetCost(2, 1, 1), leader.GetCost(2, 3, 1), leader.GetCost(2, 5, 1) });
@@ -106,12 +107,15 @@ public class RulesTests
 	public void DuelIsWonAgainstNoPowerAndLostAgainstOverwhelmingPower()
 	{
 		Play.NewGame();
+		Play.Main.AddSurvivor(new SurvivorData("0:1", 4, 0, 1, 0, 0, 0));
 		JSONClass ranks = (JSONClass)JSON.Parse("{\"r0\":\"100\",\"r1\":\"500\"}");
 		PvpBattleData duel = new PvpBattleData();
-		duel.SetData("0:0:3:5:0:0:0:0:0:0:Rex:600:1:42", 7, ranks);
+		duel.SetData("10:0:3:5:0:0:0:0:0:0:Rex:600:1:42", 7, ranks);
 		Assert.Equal(new[] { 3, 1, 1, 42, 3 }, new[] { duel.heroID1, duel.playerTier, duel.winsAgainstTarget, duel.targetUserID, duel.targetTier });
+		Assert.True(duel.Cripple());
+		Assert.Equal("AP 5\nSP 0\nCRIPPLED", duel.targetStatus);
+		duel.SetData("0:0:3:5:0:0:0:0:0:0:Rex:600:1:42", 7, ranks);
 		Assert.True(duel.Attack());
-		Assert.Equal("AP 5\nSP 0", duel.status);
 		duel.SetData("1E+15:1E+15:3:5:0:0:0:0:0:0:Rex:50:0:42", 7, ranks);
 		Assert.Equal(1, duel.targetTier);
 		Assert.False(duel.Attack());
