@@ -77,7 +77,7 @@ public class PvpTests
 		for (int i = 0; i < 60 && duel.winsAgainstTarget < 3; i++)
 		{
 			Play.Do("do DuelSceneScript OnContinue");
-			if (duel.winsAgainstPlayer >= 3) Recon(target); // beaten and back on the list: the target keeps its losses
+			if (duel.winsAgainstPlayer >= 3) Recon(target); // beaten, back on the list: the wins scored on the target stay
 			if (Play.Main.GetBattleTokens() < 10) Play.Do("do DuelSceneScript OnAttack"); // the refill offer
 			if (Play.Main.GetBattleTokens() < 10) Play.Do("do BasicConfirmPopupScript OnConfirm");
 			Play.Do("do DuelSceneScript OnAttack");
@@ -113,7 +113,7 @@ public class PvpTests
 		Assert.Contains("pointsReqText: <color=#00FF4C>RANK #1</color> AT SEASON END", Play.Show());
 		Play.Do("do PvpRewardsListScript OnShowLeaderboards");
 		string screen = Play.Show();
-		Assert.Contains("usernameText: #1. ", screen);
 		Assert.Matches(@"usernameText: #\d+\. TESTER", screen);
+		Assert.DoesNotContain("AT SEASON END", screen);
 	}
 }

@@ -1,0 +1,113 @@
+using Xunit;
+
+public class EventTests
+{
+	// A saved game past its tutorial, started again: the start asks the server for the running events, and
+	// the room shows their bosses once the player comes back to it.
+	static void StartAfterTutorial()
+	{
+		Play.NewGame();
+		Play.Main.MarkTutorialComplete();
+		Play.NewGame(keepSave: true);
+		Play.Do("do DailyRewardPopup OnClose");
+		Play.Do("do RoomScript GoToQuests");
+		Play.Do("do ExploreScript GoToRooms");
+	}
+
+	static void JoinGatherEvent()
+	{
+		StartAfterTutorial();
+		Play.Do("do GatherEventBoss OnTap");
+		Play.Do("do GatherEventTitleScript OnJoin");
+		Play.Do("set NewUsernamePopupScript usernameInput Tester");
+		Play.Do("do NewUsernamePopupScript OnValidateUsername");
+	}
+
+	[Fact]
+	public void TheGatherEventExchangesAllFireworksForPoints()
+	{
+		JoinGatherEvent();
+		Play.Do("do GatherEventExchangePanelScript OnExchangeItems");
+		Assert.Contains("popupSubtitle: NOT ENOUGH EVENT ITEMS", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		Play.Main.AddItem(10000, 12);
+		Play.Do("do GatherEventExchangePanelScript OnExchangeItems");
+		Assert.Contains("popupSubtitle: EARNED 120 EVENT POINTS!", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		Assert.Contains("GatherEventScene/totalEventPointsText: 120", Play.Show());
+		Assert.Equal(0, Play.Main.GetItemQty(10000));
+	}
+
+	[Fact]
+	public void TheGatherEventListsShowItsRewardsAndRanks()
+	{
+		JoinGatherEvent();
+		Play.Do("do GatherEventSceneScript OnShowProgressionRewards");
+		Assert.Contains("pointsReqText: <color=#00FF4C>100 POINTS</color> NEEDED", Play.Show());
+		Play.Do("do GatherEventRewardsListScript OnShowRankRewards");
+		Assert.Contains("pointsReqText: <color=#00FF4C>RANK #1</color> AT SEASON END", Play.Show());
+		Play.Do("do GatherEventRewardsListScript OnShowLeaderboards");
+		Assert.Matches(@"usernameText: #\d+\. TESTER", Play.Show());
+	}
+
+	[Fact]
+	public void TheQuestMapAdvancesForMoveTokensUntilTooFewAreLeft()
+	{
+		StartAfterTutorial();
+		Play.Do("do QuestMapEventBoss OnTap");
+		Assert.Contains("totalEventTokensText: 20", Play.Show());
+		Play.Do("do QuestMapEventSceneScript OnAdvance");
+		Play.Do("do QuestMapEventSceneScript OnAdvance");
+		string screen = Play.Show();
+		Assert.Contains("totalNodesClearedText: 2", screen);
+		Assert.Contains("totalEventTokensText: 5", screen); // 20 - 5 - 10
+		Assert.Contains("moveTokenCostText: 15", screen);
+		Play.Do("do QuestMapEventSceneScript OnAdvance");
+		screen = Play.Show();
+		Assert.Contains("popupSubtitle: NOT ENOUGH MOVE TOKENS", screen);
+		Assert.Contains("totalNodesClearedText: 2", screen);
+	}
+
+	[Fact]
+	public void TheQuestMapListsShowItsRewardsAndRanks()
+	{
+		StartAfterTutorial();
+		Play.Do("do QuestMapEventBoss OnTap");
+		Play.Do("do QuestMapEventSceneScript OnShowProgressionRewards");
+		Assert.Contains("pointsReqText: <color=#00FF4C>50 POINTS</color> NEEDED", Play.Show());
+		Play.Do("do QuestMapEventRewardsListScript OnShowRankRewards");
+		Assert.Contains("pointsReqText: <color=#00FF4C>RANK #1</color> AT SEASON END", Play.Show());
+		Play.Do("do QuestMapEventRewardsListScript OnShowLeaderboards");
+		Assert.Contains("usernameText: #1. ", Play.Show());
+	}
+
+	[Fact]
+	public void AMissionWonFindsMoveTokens()
+	{
+		StartAfterTutorial();
+		Play.Main.StartQuest(0, new ActiveQuestData(1, 10, 100, 0)); // a sure mission, its time over
+		Play.Do("do RoomScript GoToQuests");
+		Play.Do("do ActiveQuestMenuItem#0 OnClaim");
+		Assert.Contains("popupSubtitle: FOUND 15 MOVE TOKENS", Play.Show());
+		Play.Do("do ExploreScript GoToRooms");
+		Play.Do("do QuestMapEventBoss OnTap");
+		Assert.Contains("totalEventTokensText: 35", Play.Show());
+	}
+
+	[Fact]
+	public void TheMiniEventExchangesItsItemsForPoints()
+	{
+		StartAfterTutorial();
+		Play.Do("do MiniEventNoticeButtonScript OnTap");
+		Play.Do("do MiniEventSceneScript OnExchangeItems");
+		Assert.Contains("popupSubtitle: NOT ENOUGH EVENT ITEMS", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		int item = MiniEventSceneScript.GetEventItemID(Play.Main.GetMiniEventType());
+		Play.Main.AddItem(item, 5);
+		Play.Do("do MiniEventSceneScript OnExchangeItems");
+		Assert.Contains("popupSubtitle: EARNED 5 REWARD POINTS!", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		Assert.Contains("MiniEventScene/totalEventPointsText: 5", Play.Show());
+		Assert.Equal(0, Play.Main.GetItemQty(item));
+	}
+}
