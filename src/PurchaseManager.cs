@@ -8,18 +8,18 @@ public class PurchaseManager : IStoreListener
 
 	public static PurchaseManager INSTANCE;
 
-	private StoreController controller;
+	private IStoreController controller;
 	private OnPurchaseSuccess onSuccess;
 	private OnPurchaseFail onFail;
 
 	public PurchaseManager()
 	{
-		Dictionary<string, ProductType> products = new Dictionary<string, ProductType>();
+		ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
 		foreach (KeyValuePair<int, string> kvp in IapDB.GetInstance().GetProductList())
 		{
-			products.Add(kvp.Value, IapData.GetProductType(kvp.Key));
+			builder.AddProduct(kvp.Value, IapData.GetProductType(kvp.Key));
 		}
-		StoreController.Initialize(this, products);
+		UnityPurchasing.Initialize(this, builder);
 	}
 
 	public static PurchaseManager GetInstance()
@@ -44,33 +44,40 @@ public class PurchaseManager : IStoreListener
 			return null;
 		}
 
-		Product product = controller.GetProduct(productID);
-		return product == null ? null : product.localizedPriceString;
+		Product product = controller.products.WithID(productID);
+		return product == null ? null : product.metadata.localizedPriceString;
 	}
 
 	public void Purchase(int itemID, OnPurchaseSuccess onSuccess, OnPurchaseFail onFail)
 	{
 		this.onSuccess = onSuccess;
 		this.onFail = onFail;
-		controller.Purchase(IapDB.GetInstance().GetProductID(itemID));
+		controller.InitiatePurchase(IapDB.GetInstance().GetProductID(itemID));
 	}
 
-	public void OnInitialized(StoreController controller)
+	public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
 	{
 		this.controller = controller;
 	}
 
-	public void OnPurchased(Product product, string receipt)
+	// The store stays unready: IsInitialized() is false and prices are not shown.
+	public void OnInitializeFailed(InitializationFailureReason error)
 	{
-		IapData.Process(IapDB.GetInstance().GetItemID(product.id), receipt);
+	}
+
+	// The receipt goes to the game's server (MainThread keeps it until the server answers), so the store's part is complete.
+	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
+	{
+		IapData.Process(IapDB.GetInstance().GetItemID(args.purchasedProduct.definition.id), args.purchasedProduct.receipt);
 
 		if(onSuccess != null)
 		{
 			onSuccess();
 		}
+		return PurchaseProcessingResult.Complete;
 	}
 
-	// Error code: the store's reason + 1 (2: payment declined); MainThread keeps only 5 silent.
+	// Error code: the store's reason + 1 (5: the user cancelled, which MainThread keeps silent).
 	public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
 	{
 		if(onFail != null)

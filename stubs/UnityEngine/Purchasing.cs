@@ -7,59 +7,120 @@ namespace UnityEngine.Purchasing
 {
 	public enum ProductType { Consumable }
 
-	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
+	// numbered as Unity IAP numbers them
+	public enum PurchaseFailureReason { ProductUnavailable = 2, PaymentDeclined = 5 }
 
-	public class Product
+	// the stand-in's store never fails to start
+	public enum InitializationFailureReason { }
+
+	public enum PurchaseProcessingResult { Complete, Pending }
+
+	public class ProductDefinition
 	{
 		public string id;
 		public ProductType type;
+	}
+
+	public class ProductMetadata
+	{
 		public string localizedPriceString;
+	}
+
+	public class Product
+	{
+		public ProductDefinition definition;
+		public ProductMetadata metadata;
+		public string receipt;
+	}
+
+	public class ProductCollection
+	{
+		internal readonly Dictionary<string, Product> byID = new Dictionary<string, Product>();
+
+		public Product WithID(string id)
+		{
+			Product product;
+			byID.TryGetValue(id, out product);
+			return product;
+		}
+	}
+
+	public class PurchaseEventArgs
+	{
+		public Product purchasedProduct;
+	}
+
+	public interface IExtensionProvider { }
+
+	public interface IStoreController
+	{
+		ProductCollection products { get; }
+		void InitiatePurchase(string productId);
 	}
 
 	public interface IStoreListener
 	{
-		void OnInitialized(StoreController controller);
-		void OnPurchased(Product product, string receipt);
+		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+		void OnInitializeFailed(InitializationFailureReason error);
+		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 	}
 
-	public class StoreController
+	public class StandardPurchasingModule
 	{
-		private IStoreListener listener;
-		private Dictionary<string, Product> products = new Dictionary<string, Product>();
+		public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
+	}
 
-		// Answers on the call: the store is ready at once.
-		public static void Initialize(IStoreListener listener, Dictionary<string, ProductType> productTypes)
-		{
-			StoreController controller = new StoreController();
-			controller.listener = listener;
-			foreach (KeyValuePair<string, ProductType> kvp in productTypes)
-				controller.products[kvp.Key] = new Product { id = kvp.Key, type = kvp.Value, localizedPriceString = "N/A" };
-			listener.OnInitialized(controller);
-		}
+	public class ConfigurationBuilder
+	{
+		internal readonly Dictionary<string, ProductType> productTypes = new Dictionary<string, ProductType>();
 
-		public Product GetProduct(string id)
-		{
-			Product product;
-			products.TryGetValue(id, out product);
-			return product;
-		}
+		public static ConfigurationBuilder Instance(StandardPurchasingModule module) { return new ConfigurationBuilder(); }
 
-		public void Purchase(string id)
+		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			Product product = GetProduct(id);
-			string receipt = product == null ? null : StandInStore.TakePaid(id);
-			if (product == null) listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
-			else if (receipt == null) listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-			else listener.OnPurchased(product, receipt);
+			productTypes[id] = type;
+			return this;
 		}
 	}
 
-	public static class StandInStore
+	public static class UnityPurchasing
+	{
+		// Answers on the call: the store is ready at once.
+		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+		{
+			StandInStore store = new StandInStore(listener);
+			foreach (KeyValuePair<string, ProductType> kvp in builder.productTypes)
+				store.products.byID[kvp.Key] = new Product { definition = new ProductDefinition { id = kvp.Key, type = kvp.Value }, metadata = new ProductMetadata { localizedPriceString = "N/A" } };
+			listener.OnInitialized(store, store);
+		}
+	}
+
+	public class StandInStore : IStoreController, IExtensionProvider
 	{
 		private static readonly object sync = new object();
 		private static readonly HashSet<string> issued = new HashSet<string>();
 		private static bool payNext;
+
+		private readonly IStoreListener listener;
+		private readonly ProductCollection collection = new ProductCollection();
+
+		internal StandInStore(IStoreListener listener) { this.listener = listener; }
+
+		public ProductCollection products { get { return collection; } }
+
+		public void InitiatePurchase(string productId)
+		{
+			Product product = collection.WithID(productId);
+			string receipt = product == null ? null : TakePaid(productId);
+			if (product == null) listener.OnPurchaseFailed(null, PurchaseFailureReason.ProductUnavailable);
+			else if (receipt == null) listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+			else
+			{
+				product.receipt = receipt;
+				listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
+			}
+		}
 
 		// Tests only: the next purchase succeeds.
 		public static void PayNext() { lock (sync) payNext = true; }
@@ -67,7 +128,7 @@ namespace UnityEngine.Purchasing
 		// True only for a receipt this store issued on a paid purchase.
 		public static bool Issued(string receipt) { lock (sync) return receipt != null && issued.Contains(receipt); }
 
-		internal static string TakePaid(string productId)
+		private static string TakePaid(string productId)
 		{
 			lock (sync)
 			{
