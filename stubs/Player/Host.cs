@@ -26,11 +26,12 @@ namespace Player
   quit                          end (so does the end of input)
 Lines starting with # are skipped.";
 
-		public static void Start()
+		// serverFile: where the game's server keeps its state between starts; null keeps it in memory only
+		public static void Start(string serverFile = null)
 		{
 			Engine.Clear();
 			SceneTable.Register();
-			WWW.handler = new GameServer.Server().Handle;
+			WWW.handler = new GameServer.Server(serverFile).Handle;
 			SceneManager.LoadScene("LoadingScene");
 			Engine.Frame();
 			Engine.Frame();

@@ -1,4 +1,5 @@
-// The player's entry point: starts the game, then runs the commands read from standard input until quit or its end.
+// The player's entry point: starts the game (its server's state kept in GameServer.json, or GAMESERVER_PATH), then runs
+// the commands read from standard input until quit or its end.
 using System;
 
 namespace Player
@@ -7,7 +8,8 @@ namespace Player
 	{
 		public static void Main()
 		{
-			Host.Start();
+			string serverFile = Environment.GetEnvironmentVariable("GAMESERVER_PATH");
+			Host.Start(string.IsNullOrEmpty(serverFile) ? "GameServer.json" : serverFile);
 			Console.WriteLine("The game is running (type help for the commands).");
 			string line;
 			while ((line = Console.ReadLine()) != null)

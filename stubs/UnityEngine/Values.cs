@@ -88,8 +88,15 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static readonly string deviceUniqueIdentifier =
-			Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant();
+		// stable per machine; DEVICE_ID, when set, plays another device on the same machine
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				string id = Environment.GetEnvironmentVariable("DEVICE_ID");
+				return !string.IsNullOrEmpty(id) ? id : Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName))).ToLowerInvariant();
+			}
+		}
 	}
 
 	public static class QualitySettings

@@ -20,8 +20,9 @@ public static class Play
 				if (!f.IsLiteral && !f.IsInitOnly && !t.ContainsGenericParameters) statics[f] = f.GetValue(null);
 	}
 
-	// A new game, started and run until the room shows; saved data (PlayerPrefs) are kept when asked.
-	public static void NewGame(bool keepSave = false)
+	// A new game, started and run until the room shows; saved data (PlayerPrefs) are kept when asked, and the
+	// game's server when one is given.
+	public static void NewGame(bool keepSave = false, Func<string, Dictionary<string, string>, string> server = null)
 	{
 		Engine.Clear();
 		foreach (KeyValuePair<FieldInfo, object> s in statics) {
@@ -35,6 +36,7 @@ public static class Play
 		errors = new StringWriter();
 		Console.SetError(errors);
 		Player.Host.Start();
+		if (server != null) WWW.handler = server;
 		Do("wait 5");
 	}
 
