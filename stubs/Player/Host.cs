@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -22,6 +23,8 @@ namespace Player
                                 the button wired to it does; then 2 s of game time pass
   set Type[#n] field text       type text into that component's InputField field
   wait seconds                  let the game run that long
+  pause seconds                 send the app to the background for that many real seconds, then bring it back
+                                (OnApplicationPause true, then false); then 2 s of game time pass
   help                          this text
   quit                          end (so does the end of input)
 Lines starting with # are skipped.";
@@ -51,6 +54,12 @@ Lines starting with # are skipped.";
 					case "show": return Show();
 					case "wait":
 						Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture));
+						return "";
+					case "pause":
+						Engine.Pause(true);
+						Thread.Sleep(TimeSpan.FromSeconds(double.Parse(w[1], CultureInfo.InvariantCulture)));
+						Engine.Pause(false);
+						Engine.Run(SETTLE);
 						return "";
 					case "set":
 						Component c = Find(w[1]);

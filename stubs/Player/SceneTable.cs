@@ -95,9 +95,14 @@ namespace Player
 				c.transform.SetParent(p.activeInfoObj.transform);
 		}
 
+		// The tech details' texts lie inside showDetailsObj, hidden with it.
 		static void Tech()
 		{
-			GameObject g = Add<TechMenuPanelScript>("TechScene").gameObject;
+			TechMenuPanelScript s = Add<TechMenuPanelScript>("TechScene");
+			GameObject g = s.gameObject;
+			s.showDetailsObj = Obj("showDetailsObj", g);
+			foreach (string f in new[] { "detailsTechNameText", "detailsLevelText", "detailsScopeText", "detailsPowerText", "detailsCostText", "detailsDescription" })
+				s.GetType().GetField(f).SetValue(s, Add<Text>(f, s.showDetailsObj));
 			for (int i = 1; i <= 14; i++)
 			{
 				TechMenuItemScript item = Add<TechMenuItemScript>("techItem" + i, g);
@@ -172,7 +177,7 @@ namespace Player
 		{
 			GameObject g = Add<PvpListSceneScript>("PvpListScene").gameObject;
 			PvpTitleScript title = Add<PvpTitleScript>("titlePanel", g, false);
-			Add<PvpTargetListScript>("currentListPanel", g);
+			Add<PvpTargetListScript>("currentListPanel", g, false);
 			Lists(Add<PvpRewardsListScript>("rewardsListPanels", g, false));
 			title.usernameInput = Nickname(g, true);
 		}

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -20,6 +21,7 @@ namespace UnityEngine
 		static readonly Dictionary<Type, Object> prefabs = new Dictionary<Type, Object>();
 		static readonly Dictionary<Type, MethodInfo[]> messages = new Dictionary<Type, MethodInfo[]>();
 		static readonly Dictionary<(Type, Type), bool> backRefs = new Dictionary<(Type, Type), bool>();
+		static readonly Dictionary<FieldInfo, bool> stored = new Dictionary<FieldInfo, bool>();
 		static readonly List<Pending> invokes = new List<Pending>();
 		static readonly List<Pending> coroutines = new List<Pending>();
 		internal static string pendingScene;
@@ -277,7 +279,7 @@ namespace UnityEngine
 				else if (f.Name.EndsWith("Prefab")) v = Prefab(t, f.Name);
 				else if (t == typeof(GameObject)) v = Child(m.go, f.Name);
 				else if (IsEngine(t)) v = Add(Child(Under(m, f.Name), f.Name), t, false);
-				else v = Link(m, t, f.Name);
+				else v = Link(m, f);
 				f.SetValue(m, v);
 			}
 		}
@@ -311,9 +313,12 @@ namespace UnityEngine
 
 		// A game-type field: the nearest such component up the hierarchy, else one in the scene (then among
 		// the kept objects), else a new child. In prefabs and clones a field whose type holds the owner's type
-		// (a list panel holding its items) is left for the code to set.
-		static Component Link(MonoBehaviour m, Type t, string name)
+		// (a list panel holding its items), or that the game's code sets (a scene handing a pooled item its
+		// popup), is left for the code to set: a prefab cannot refer to a scene's object.
+		static Component Link(MonoBehaviour m, FieldInfo field)
 		{
+			Type t = field.FieldType;
+			string name = field.Name;
 			for (GameObject g = m.go; g != null; g = g.parent)
 				foreach (Component c in g.comps)
 					if (c != m && t.IsInstanceOfType(c)) return c;
@@ -330,10 +335,25 @@ namespace UnityEngine
 				}
 				if (kept != null) return kept;
 			}
-			if ((m.go.prefab || m.go.cloned) && HoldsOwner(t, m.GetType())) return null;
+			if ((m.go.prefab || m.go.cloned) && (HoldsOwner(t, m.GetType()) || SetByCode(field))) return null;
 			Component k = Add(Child(m.go, name), t, false);
 			if (m.go.prefab) Fill((MonoBehaviour)k); else Wake(k.go);
 			return k;
+		}
+
+		// whether a method of the field's assembly stores into it (an stfld with its token)
+		static bool SetByCode(FieldInfo field)
+		{
+			bool r;
+			if (stored.TryGetValue(field, out r)) return r;
+			foreach (Type t in field.Module.GetTypes())
+				foreach (MethodBase mb in t.GetMethods(Declared | BindingFlags.Static).Concat<MethodBase>(t.GetConstructors(Declared | BindingFlags.Static)))
+				{
+					byte[] il = mb.GetMethodBody()?.GetILAsByteArray();
+					for (int i = 0; il != null && !r && i + 4 < il.Length; i++)
+						r = il[i] == 0x7D && BitConverter.ToInt32(il, i + 1) == field.MetadataToken;
+				}
+			return stored[field] = r;
 		}
 
 		static bool HoldsOwner(Type t, Type owner)

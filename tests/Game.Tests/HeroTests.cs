@@ -39,6 +39,8 @@ public class HeroTests
 		Assign(1, "SetToRearGuard");
 		TeamData team = Play.Main.GetTeamData();
 		Assert.Equal(new[] { 5, 2, 0, 0 }, new[] { team.heroID1, team.heroID2, team.heroID3, team.heroID4 });
+		Play.Do("do HeroSceneScript OnBack");
+		Play.Do("do RoomScript GoToHeroes"); // a second visit, with the pooled hero items
 		Assign(1, "SetToTeamLeader");
 		Assert.Equal(new[] { 2, 5 }, new[] { team.heroID1, team.heroID2 });
 		Play.Do("do HeroSceneScript OnBack");

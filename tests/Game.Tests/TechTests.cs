@@ -12,7 +12,7 @@ public class TechTests
 		Play.Do("do TechMenuItemScript#1 OnShowDetails");
 		Play.Do("do TechMenuPanelScript OnUpgrade");
 		string s = Play.Show();
-		Assert.Contains("TechScene/detailsTechNameText: UNITED ASSAULT I", s);
+		Assert.Contains("TechScene/showDetailsObj/detailsTechNameText: UNITED ASSAULT I", s);
 		Assert.Contains("popupTitle: TECH UPGRADE LOCKED!", s);
 		Play.Do("do TechMenuItemScript#0 OnShowDetails");
 		Play.Do("do TechMenuPanelScript OnUpgrade");
@@ -21,7 +21,7 @@ public class TechTests
 		Play.Do("do TechMenuPanelScript OnUpgrade");
 		s = Play.Show();
 		Assert.Contains("popupTitle: NEW TECH UNLOCKED!", s);
-		Assert.Contains("TechScene/detailsLevelText: Lv.1", s);
+		Assert.Contains("TechScene/showDetailsObj/detailsLevelText: Lv.1", s);
 		Assert.Contains("TechScene/totalRedPlansText: 10", s);
 		Assert.Equal(1, Play.Main.GetTechLevel(3001));
 	}
