@@ -187,7 +187,7 @@ public class PvpRewardsListScript : MonoBehaviour
 
 		string str = www.text.Trim();
 
-		if (www.text == string.Empty)
+		if (str == string.Empty)
 		{
 			OnGetRewardListError(null);
 			return;
@@ -307,7 +307,7 @@ public class PvpRewardsListScript : MonoBehaviour
 
 		string str = www.text.Trim();
 
-		if (www.text == string.Empty)
+		if (str == string.Empty)
 		{
 			OnGetLeaderboardsError(null);
 			return;

@@ -250,7 +250,7 @@ public class PvpTargetListScript : MonoBehaviour
 
 		string str = www.text.Trim();
 
-		if (www.text == string.Empty)
+		if (str == string.Empty)
 		{
 			OnRefreshError(null);
 			return;

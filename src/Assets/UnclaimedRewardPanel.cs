@@ -135,7 +135,7 @@ public class UnclaimedRewardPanel : MonoBehaviour
 
 		string result = www.text.Trim();
 
-		if (www.text == string.Empty)
+		if (result == string.Empty)
 		{
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;
@@ -241,7 +241,7 @@ public class UnclaimedRewardPanel : MonoBehaviour
 
 		string result = www.text.Trim();
 
-		if (www.text == string.Empty)
+		if (result == string.Empty)
 		{
 			mainThread.HideNowLoading();
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
@@ -295,7 +295,7 @@ public class UnclaimedRewardPanel : MonoBehaviour
 
 		string result = www.text.Trim();
 
-		if (www.text == string.Empty)
+		if (result == string.Empty)
 		{
 			mainThread.HideNowLoading();
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");

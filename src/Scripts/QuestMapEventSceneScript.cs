@@ -125,7 +125,7 @@ public class QuestMapEventSceneScript : MonoBehaviour
 	{
 		string dataString = www.text.Trim();
 		
-		if(www.text == string.Empty)
+		if(dataString == string.Empty)
 		{
 			OnInitializeError(null);
 			return;
@@ -550,7 +550,7 @@ public class QuestMapEventSceneScript : MonoBehaviour
 	{
 		string dataString = www.text.Trim();
 		
-		if(www.text == string.Empty)
+		if(dataString == string.Empty)
 		{
 			OnAdvanceError(null);
 			return;

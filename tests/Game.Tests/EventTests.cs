@@ -51,6 +51,25 @@ public class EventTests
 	}
 
 	[Fact]
+	public void TheGatherEventListsShowABlankReplyAsAnErrorAndAskAgain()
+	{
+		JoinGatherEvent();
+		var server = UnityEngine.WWW.handler;
+		UnityEngine.WWW.handler = (url, form) => url.EndsWith("ge_rewards.php") || url.EndsWith("ge_ranks.php") ? " \n" : server(url, form);
+		Play.Do("do GatherEventSceneScript OnShowProgressionRewards");
+		Assert.Contains("popupSubtitle: SERVER IS UNAVAILABLE", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		Play.Do("do GatherEventRewardsListScript OnShowLeaderboards");
+		Assert.Contains("popupSubtitle: SERVER IS UNAVAILABLE", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		UnityEngine.WWW.handler = server;
+		Play.Do("do GatherEventRewardsListScript OnShowRankRewards");
+		Assert.Contains("pointsReqText: <color=#00FF4C>RANK #1</color> AT SEASON END", Play.Show());
+		Play.Do("do GatherEventRewardsListScript OnShowLeaderboards");
+		Assert.Matches(@"usernameText: #\d+\. TESTER", Play.Show());
+	}
+
+	[Fact]
 	public void TheQuestMapAdvancesForMoveTokensUntilTooFewAreLeft()
 	{
 		StartAfterTutorial();

@@ -596,7 +596,7 @@ public class ExploreScript : MonoBehaviour {
 		
 		// Retrieve data.
 		string data = www.text.Trim();
-		if (www.text == string.Empty) {
+		if (data == string.Empty) {
 			// Error
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later."); 
 			return;
@@ -620,7 +620,7 @@ public class ExploreScript : MonoBehaviour {
 		
 		// Retrieve data.
 		string data = www.text.Trim();
-		if (www.text == string.Empty) {
+		if (data == string.Empty) {
 			// Error
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later."); 
 			OnBack();
@@ -649,7 +649,7 @@ public class ExploreScript : MonoBehaviour {
 		
 		// Retrieve data.
 		string data = www.text.Trim();
-		if (www.text == string.Empty) {
+		if (data == string.Empty) {
 			return;
 		}
 		JSONClass node = JSON.Parse(data).AsObject;

@@ -3510,7 +3510,7 @@ public class MainThread : MonoBehaviour {
 
     private void OnSubmitReceiptSuccess(WWW www) {
         string response = www.text.Trim();
-        if (www.text == string.Empty) { return; }
+        if (response == string.Empty) { return; }
         var res = JSON.Parse(response).AsObject;
         if (!res["error"].Value.Equals(string.Empty)) { return; }
 
@@ -3562,7 +3562,7 @@ public class MainThread : MonoBehaviour {
 
     private void OnCheckForUpdatesSuccess(WWW www) {
         string response = www.text.Trim();
-        if (www.text == string.Empty) { return; }
+        if (response == string.Empty) { return; }
         var res = JSON.Parse(response).AsObject;
         bool bHasUnclaimedRewards = int.Parse(res["ur"].Value) > 0;
         if (bHasUnclaimedRewards)
@@ -3594,7 +3594,7 @@ public class MainThread : MonoBehaviour {
 
     private void OnCheckForGatherEventSuccess(WWW www) {
         string response = www.text.Trim();
-        if (www.text == string.Empty) { return; }
+        if (response == string.Empty) { return; }
         var res = JSON.Parse(response).AsObject;
         double st = double.Parse(res["st"].Value);
         int gatherEventID = int.Parse(res["geid"].Value);
@@ -3611,7 +3611,7 @@ public class MainThread : MonoBehaviour {
 
     private void OnCheckForQuestMapEventSuccess(WWW www) {
         string response = www.text.Trim();
-        if (www.text == string.Empty) { return; }
+        if (response == string.Empty) { return; }
         var res = JSON.Parse(response).AsObject;
         double st = double.Parse(res["st"].Value);
         questMapEventID = int.Parse(res["qmeid"].Value);
@@ -3628,7 +3628,7 @@ public class MainThread : MonoBehaviour {
 
     private void OnCheckForMiniEventSuccess(WWW www) {
         string response = www.text.Trim();
-        if (www.text == string.Empty) { return; }
+        if (response == string.Empty) { return; }
         var res = JSON.Parse(response).AsObject;
         double st = double.Parse(res["st"].Value);
         int miniEventID = int.Parse(res["meid"].Value);

@@ -134,7 +134,7 @@ public class TokenSceneScript : MonoBehaviour
 	{
 		string outStr = www.text.Trim ();
 		
-		if (www.text == string.Empty)
+		if (outStr == string.Empty)
 		{
 			PostInitialize(null);
 			return;
@@ -476,7 +476,7 @@ public class TokenSceneScript : MonoBehaviour
 		
 		string outStr = www.text.Trim ();
 		
-		if (www.text == string.Empty)
+		if (outStr == string.Empty)
 		{
 			mainThread.ShowError ("PURCHASE ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;
@@ -632,7 +632,7 @@ public class TokenSceneScript : MonoBehaviour
 		
 		string outStr = www.text.Trim ();
 		
-		if (www.text == string.Empty)
+		if (outStr == string.Empty)
 		{
 			mainThread.ShowError ("PURCHASE ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;
@@ -750,7 +750,7 @@ public class TokenSceneScript : MonoBehaviour
 		
 		string outStr = www.text.Trim ();
 		
-		if (www.text == string.Empty)
+		if (outStr == string.Empty)
 		{
 			mainThread.ShowError ("PURCHASE ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;
@@ -797,7 +797,7 @@ public class TokenSceneScript : MonoBehaviour
 		
 		string outStr = www.text.Trim ();
 		
-		if (www.text == string.Empty)
+		if (outStr == string.Empty)
 		{
 			mainThread.ShowError ("FP COLLECT ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;
@@ -853,7 +853,7 @@ public class TokenSceneScript : MonoBehaviour
 		
 		string outStr = www.text.Trim ();
 		
-		if (www.text == string.Empty)
+		if (outStr == string.Empty)
 		{
 			mainThread.ShowError ("FP COLLECT ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;

@@ -210,7 +210,7 @@ public class GatherEventRewardsListScript : MonoBehaviour
 
         string data = www.text.Trim();
 
-        if (www.text == string.Empty) {
+        if (data == string.Empty) {
             this.OnGetRewardListError(null);
             return;
         }
@@ -342,7 +342,7 @@ public class GatherEventRewardsListScript : MonoBehaviour
 
         string data = www.text.Trim();
 
-        if (www.text == string.Empty) {
+        if (data == string.Empty) {
             this.OnGetLeaderboardsError(null);
             return;
         }

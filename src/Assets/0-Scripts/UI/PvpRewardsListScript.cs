@@ -123,7 +123,7 @@ public class GatherEventExchangePanelScript : MonoBehaviour
 
         string data = www.text.Trim();
 
-        if (www.text == string.Empty) {
+        if (data == string.Empty) {
             this.OnExchangeError(null);
             return;
         }

@@ -238,7 +238,7 @@ public class PvpTitleScript : MonoBehaviour
 		bSubmitting = false;
 
 		string response = www.text.Trim();
-		if (www.text == string.Empty)
+		if (response == string.Empty)
 		{
 			tMainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;

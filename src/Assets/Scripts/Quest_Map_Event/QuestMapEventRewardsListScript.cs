@@ -210,7 +210,7 @@ public class QuestMapEventRewardsListScript: MonoBehaviour
 		mainThread.HideNowLoading();
 
         string response = www.text.Trim();
-		if (www.text == string.Empty)
+		if (response == string.Empty)
 		{
 			OnGetRewardListError(null);
 			return;
@@ -335,7 +335,7 @@ public class QuestMapEventRewardsListScript: MonoBehaviour
 		mainThread.HideNowLoading();
 
 		string response = www.text.Trim();
-		if (www.text == string.Empty)
+		if (response == string.Empty)
 		{
 			OnGetLeaderboardsError(null);
 			return;

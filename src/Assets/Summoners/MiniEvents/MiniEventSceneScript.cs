@@ -66,7 +66,7 @@ public class MiniEventSceneScript : MonoBehaviour {
 
 	private void OnInitializeSuccess(WWW www){
 		string resultData = www.text.Trim();
-		if (www.text == string.Empty) {
+		if (resultData == string.Empty) {
 			OnInitializeError (null);
 			return;
 		}
@@ -273,7 +273,7 @@ public class MiniEventSceneScript : MonoBehaviour {
 	private void OnExchangeSuccess(WWW www){
 		mainThread.HideNowLoading ();
 		string resultData = www.text.Trim();
-		if (www.text == string.Empty) {
+		if (resultData == string.Empty) {
 			OnExchangeError (null);
 			return;
 		}

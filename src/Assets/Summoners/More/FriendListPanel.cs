@@ -58,7 +58,7 @@ public class FriendListPanel : MonoBehaviour {
 
 	private void OnInitializeSuccess(WWW www){
 		string resultData = www.text.Trim();
-		if (www.text == string.Empty) {
+		if (resultData == string.Empty) {
 			OnInitializeError (null);
 			return;
 		}
@@ -81,7 +81,7 @@ public class FriendListPanel : MonoBehaviour {
 	private void OnInitializeError(WWW www){
 		mainThread.HideNowLoading ();
 		string resultData = (www == null) ? string.Empty : www.text.Trim();
-		if (www == null || www.text == string.Empty) {
+		if (www == null || resultData == string.Empty) {
 			mainThread.ShowError ("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "This feature requires a stable internet connection. Please check your internet, or try again later.");
 			OnBack ();
 			return;

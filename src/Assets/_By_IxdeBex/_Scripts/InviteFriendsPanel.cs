@@ -66,7 +66,7 @@ public class InviteFriendsPanel : MonoBehaviour
     void OnInitializeSuccess(WWW www)
     {
     	string strResults = www.text.Trim();
-        if(www.text == string.Empty)
+        if(strResults == string.Empty)
         {
         	OnInitializeError(null);
         	return;
@@ -90,7 +90,7 @@ public class InviteFriendsPanel : MonoBehaviour
     {
     	mainThread.HideNowLoading();
     	string strResults = (www == null) ? string.Empty : www.text.Trim();
-        if(www == null || www.text == string.Empty)
+        if(www == null || strResults == string.Empty)
         {
         	mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "This feature requires a stable internet connection. Please check your internet, or try again later.");
         	OnBack();
@@ -207,7 +207,7 @@ public class InviteFriendsPanel : MonoBehaviour
 		mainThread.HideNowLoading();
     	string strResults = www.text.Trim();
     	
-        if(www.text == string.Empty)
+        if(strResults == string.Empty)
         {
         	OnAddFriendError(null);
         	return;
@@ -246,7 +246,7 @@ public class InviteFriendsPanel : MonoBehaviour
     	bSubmitting = false;
     	mainThread.HideNowLoading();
     	string strResults = (www == null) ? string.Empty : www.text.Trim();
-        if(www == null || www.text == string.Empty)
+        if(www == null || strResults == string.Empty)
         {
         	mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
         	return;

@@ -69,7 +69,7 @@ public class GatherEventSceneScript : MonoBehaviour
 	{
 		string text = www.text.Trim();
 		
-		if(www.text == string.Empty)
+		if(text == string.Empty)
 		{
 			OnInitializeError(null);
 			return;

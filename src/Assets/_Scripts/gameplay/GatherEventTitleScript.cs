@@ -285,7 +285,7 @@ public class GatherEventTitleScript : MonoBehaviour
 
         string text = www.text.Trim();
 
-        if (www.text == string.Empty)
+        if (text == string.Empty)
         {
             mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
             return;

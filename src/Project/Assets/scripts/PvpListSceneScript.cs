@@ -84,7 +84,7 @@ public class PvpListSceneScript : MonoBehaviour
     {
         string strResponse = www.text.Trim();
 
-        if (www.text == string.Empty)
+        if (strResponse == string.Empty)
         {
             OnInitializeError(null);
             return;

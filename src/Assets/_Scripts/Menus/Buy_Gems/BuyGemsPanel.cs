@@ -305,7 +305,7 @@ public class BuyGemsPanel : MonoBehaviour
 
 		string responseText = www.text.Trim();
 		
-		if(www.text == string.Empty)
+		if(responseText == string.Empty)
 		{
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;
@@ -332,7 +332,7 @@ public class BuyGemsPanel : MonoBehaviour
 
 		string responseText = www.text.Trim();
 		
-		if(www.text == string.Empty)
+		if(responseText == string.Empty)
 		{
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			OnBack();

@@ -276,7 +276,7 @@ public class DuelSceneScript : MonoBehaviour
 
 		string data = www.text.Trim();
 
-		if(www.text == string.Empty)
+		if(data == string.Empty)
 		{
 			OnCrippleResultsFail(null);
 			return;
@@ -394,7 +394,7 @@ public class DuelSceneScript : MonoBehaviour
 
 		string data = www.text.Trim();
 
-		if(www.text == string.Empty)
+		if(data == string.Empty)
 		{
 			OnAttackResultsFail(null);
 			return;
@@ -595,7 +595,7 @@ public class DuelSceneScript : MonoBehaviour
 		
 		string data = www.text.Trim();
 		
-		if(www.text == string.Empty)
+		if(data == string.Empty)
 		{
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			return;
@@ -625,7 +625,7 @@ public class DuelSceneScript : MonoBehaviour
 		
 		string data = www.text.Trim();
 		
-		if(www.text == string.Empty)
+		if(data == string.Empty)
 		{
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			OnBack();

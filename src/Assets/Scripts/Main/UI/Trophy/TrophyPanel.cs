@@ -381,7 +381,7 @@ public class TrophyPanel : MonoBehaviour {
 		mainThread.HideNowLoading();
 
 		string _result = www.text.Trim();
-		if(www.text == string.Empty) {
+		if(_result == string.Empty) {
 			OnPurchaseRecycleError(null);
 			return;
 		}
@@ -417,7 +417,7 @@ public class TrophyPanel : MonoBehaviour {
 
 		string _result = www != null ? www.text.Trim() : string.Empty;
 
-		if(www == null || www.text == string.Empty) {
+		if(www == null || _result == string.Empty) {
 			mainThread.ShowError("CONNECTION ERROR", "SERVER IS UNAVAILABLE", "Unable to connect to the server. Please check your internet connection, or try again later.");
 			OnBack();
 			return;
