@@ -474,14 +474,14 @@ public class QuestMapEventSceneScript : MonoBehaviour
 					case 2: 
 						itemPhotoWon = assetManager.goldenRadioPhoto;
 						itemMessage = "3 GOLDEN RADIO CALLS";
-						mainThread.AddItem(103, (double) 5);
+						mainThread.AddItem(103, (double) 3);
 		
 						break;
 		
 					case 3: 
 						itemPhotoWon = assetManager.superRadioPhoto;
 						itemMessage = "1 SUPER RADIO CALL";
-						mainThread.AddItem(104, (double) 5);
+						mainThread.AddItem(104, (double) 1);
 		
 						break;
 						

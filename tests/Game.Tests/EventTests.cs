@@ -100,6 +100,45 @@ public class EventTests
 		Assert.Contains("usernameText: #1. ", Play.Show());
 	}
 
+	// A blue node (every fifth) gives what its notice names: golden radio calls when the roll is 2.
+	[Fact]
+	public void TheQuestMapsBlueNodeGivesTheRewardItNames()
+	{
+		StartAfterTutorial();
+		Play.Do("do QuestMapEventBoss OnTap");
+		var server = UnityEngine.WWW.handler;
+		UnityEngine.WWW.handler = (url, form) => url.EndsWith("qme_move.php") ? "{\"ur\":\"0\",\"pe\":\"10\",\"p\":\"60\",\"n\":\"5\",\"t\":\"0\"}" : server(url, form);
+		MathLibrary.randGen = new Roll(2);
+		Play.Do("do QuestMapEventSceneScript OnAdvance");
+		Play.Do("wait 5");
+		Assert.Contains("popupSubtitle: 3 GOLDEN RADIO CALLS", Play.Show());
+		Assert.Equal(3, Play.Main.GetItemQty(103));
+	}
+
+	class Roll : System.Random
+	{
+		readonly int value;
+		public Roll(int value) { this.value = value; }
+		public override int Next() { return value; }
+	}
+
+	// A mini event with no gather or quest-map event: once the tournament is over, the room's notice counts
+	// down the mini event.
+	[Fact]
+	public void TheRoomsNoticeCountsDownTheMiniEventWhenItRunsAlone()
+	{
+		Play.NewGame();
+		Play.Main.MarkTutorialComplete();
+		var server = UnityEngine.WWW.handler;
+		Play.NewGame(keepSave: true, server: (url, form) => url.EndsWith("ge_status.php") || url.EndsWith("qme_status.php") ? "{\"st\":\"0\",\"geid\":\"0\",\"qmeid\":\"0\"}" : server(url, form));
+		Play.Do("do DailyRewardPopup OnClose");
+		Play.Do("do RoomScript GoToQuests");
+		Play.Do("do ExploreScript GoToRooms");
+		Play.Main.SetPvpDateStart(0, 0);
+		Play.Do("wait 2");
+		Assert.Contains("Mini-Event ending in <color=#25C254>" + MainThread.formatBigTime(Play.Main.GetMiniEventTimeLeft()) + "</color>!", Play.Show());
+	}
+
 	[Fact]
 	public void AMissionWonFindsMoveTokens()
 	{

@@ -233,7 +233,7 @@ public class RoomScript : MonoBehaviour {
 				if (mainThread.HasMiniEvent())
 				{
 					string itemName = ItemDB.GetInstance().GetItemData(MiniEventSceneScript.GetEventItemID(mainThread.GetMiniEventType())).name;
-					eventNoticeText.text = "    Collect " + itemName + " Mini-Event ending in <color=#25C254>" + MainThread.formatBigTime(mainThread.GetGatherEventTimeLeft()) + "</color>!";
+					eventNoticeText.text = "    Collect " + itemName + " Mini-Event ending in <color=#25C254>" + MainThread.formatBigTime(mainThread.GetMiniEventTimeLeft()) + "</color>!";
 					eventNoticeButton.SetActive(true);
 				}
 				else

@@ -230,9 +230,9 @@ public class MiniEventSceneScript : MonoBehaviour {
         }
 		ongoingEventPanel.SetActive (!bEventComplete);
 		completedEventPanel.SetActive (bEventComplete);
-        this.pointMarker1.SetData(this.miniEventID, this.progressRewards["r0"].Value);
-        this.pointMarker2.SetData(this.miniEventID, this.progressRewards["r1"].Value);
-        this.pointMarker3.SetData(this.miniEventID, this.progressRewards["r2"].Value);
+        this.pointMarker1.SetData(mainThread.GetMiniEventType(), this.progressRewards["r0"].Value);
+        this.pointMarker2.SetData(mainThread.GetMiniEventType(), this.progressRewards["r1"].Value);
+        this.pointMarker3.SetData(mainThread.GetMiniEventType(), this.progressRewards["r2"].Value);
     }
 
     public static int GetEventItemID(int miniEventType)
@@ -288,6 +288,7 @@ public class MiniEventSceneScript : MonoBehaviour {
         double eventItemQty = Math.Ceiling(mainThread.GetItemQty(eventItemID));
         mainThread.AddItem(eventItemID, -eventItemQty);
         int newPoints = int.Parse (returnData ["p"].Value);
+        this.eventPoints = newPoints;
 		int earnedPoints = int.Parse (returnData ["pe"].Value);
 		bool bHasUnclaimedRewards = (int.Parse (returnData ["ur"].Value) > 0);
 		bSubmitting = false;
