@@ -160,6 +160,11 @@ public class LoadingSceneScript : MonoBehaviour
 			return;
 		}
 		string[] arrResponse = responseText.Split(';');
+		int number;
+		if (arrResponse.Length < 5 || !int.TryParse(arrResponse[3], out number) || !int.TryParse(arrResponse[4], out number)) {
+			LoadRoom();
+			return;
+		}
 
 		string id			= (string) arrResponse[0];
 		string _token		= (string) arrResponse[1];

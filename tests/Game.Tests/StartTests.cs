@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -11,5 +12,14 @@ public class StartTests
 		Assert.Contains("RoomScene/totalPopulationText: 1/1", screen);
 		Assert.Equal(0, Play.Main.GetCurrentRoomID());
 		Assert.NotNull(Play.Main.GetSurvivorData("0:0"));
+	}
+
+	[Fact]
+	public void AnUnreadableCheckReplyStillLoadsTheRoom()
+	{
+		Play.NewGame();
+		var server = WWW.handler;
+		Play.NewGame(server: (url, form) => url.EndsWith("/check.php") ? "SERVER BUSY, TRY AGAIN LATER" : server(url, form));
+		Assert.Contains("RoomScene/roomNameText: Base Camp", Play.Show());
 	}
 }
