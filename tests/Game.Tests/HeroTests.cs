@@ -109,4 +109,17 @@ public class HeroTests
 		Assert.Contains("newHeroPopupPrefab(Clone)/levelUpTextLabel: NEW HERO UNLOCKED!", screen);
 		Assert.Equal(1, Play.Main.GetHeroXp(Play.Main.GetHeroForHireID()));
 	}
+
+	[Fact]
+	public void TheTokensSceneOpensWhenTheServerAnswersItsViewWithAnError()
+	{
+		NewGameAfterTutorial();
+		var server = UnityEngine.WWW.handler;
+		UnityEngine.WWW.handler = (url, form) => url.EndsWith("/hero_for_hire.php") ? "{\"error\":\"SERVER BUSY\"}" : server(url, form);
+		Play.Do("do RoomScript GoToTokens");
+		string screen = Play.Show();
+		Assert.Contains("popupDesc: SERVER BUSY", screen);
+		Assert.Contains("TokenScene/copiesLeftText: 0/7 COPIES LEFT", screen); // the list shows, with no hero for hire known
+		Assert.False(Play.Main.loadingScreen.activeSelf);
+	}
 }

@@ -142,6 +142,13 @@ public class TokenSceneScript : MonoBehaviour
 		
 		JSONClass json = JSONNode.Parse (outStr).AsObject;
 		
+		if (!json["error"].Value.Equals(string.Empty))
+		{
+			mainThread.ShowError ("CONNECTION ERROR", "THERE WAS AN ERROR", json["error"].Value);
+			PostInitialize(null);
+			return;
+		}
+		
 		int heroID = int.Parse (json["hid"].Value);
 		int heroCopiesBought = int.Parse (json["c"].Value);
 		double heroSaleEndTime = MathLibrary.GetNowInSeconds () + double.Parse (json["sl"].Value);
