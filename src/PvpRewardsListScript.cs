@@ -197,6 +197,7 @@ public class PvpRewardsListScript : MonoBehaviour
 
 		if (!o["error"].Value.Equals(string.Empty))
 		{
+			bSubmitting = false;
 			mainThread.ShowError("CONNECTION ERROR", "REWARD LIST NOT FOUND", o["error"].Value);
 			return;
 		}
@@ -317,6 +318,7 @@ public class PvpRewardsListScript : MonoBehaviour
 
 		if (!o["error"].Value.Equals(string.Empty))
 		{
+			bSubmitting = false;
 			mainThread.ShowError("CONNECTION ERROR", "LEADERBOARDS NOT FOUND", o["error"].Value);
 			return;
 		}

@@ -116,4 +116,23 @@ public class PvpTests
 		Assert.Matches(@"usernameText: #\d+\. TESTER", screen);
 		Assert.DoesNotContain("AT SEASON END", screen);
 	}
+
+	[Fact]
+	public void TheRewardsAndLeaderboardListsAskAgainAfterAnErrorReply()
+	{
+		Join();
+		var server = UnityEngine.WWW.handler;
+		UnityEngine.WWW.handler = (url, form) => url.EndsWith("/pvp_rewards.php") || url.EndsWith("/pvp_ranks.php") ? "{\"error\":\"SERVER BUSY\"}" : server(url, form);
+		Play.Do("do PvpListSceneScript OnShowRanksAndRewards");
+		Assert.Contains("popupSubtitle: REWARD LIST NOT FOUND", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		Play.Do("do PvpRewardsListScript OnShowLeaderboards");
+		Assert.Contains("popupSubtitle: LEADERBOARDS NOT FOUND", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		UnityEngine.WWW.handler = server;
+		Play.Do("do PvpRewardsListScript OnShowRankRewards");
+		Assert.Contains("pointsReqText: <color=#00FF4C>RANK #1</color> AT SEASON END", Play.Show());
+		Play.Do("do PvpRewardsListScript OnShowLeaderboards");
+		Assert.Matches(@"usernameText: #\d+\. TESTER", Play.Show());
+	}
 }
