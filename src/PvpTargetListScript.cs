@@ -260,6 +260,7 @@ public class PvpTargetListScript : MonoBehaviour
 
 		if (!o["error"].Value.Equals(string.Empty))
 		{
+			bSubmitting = false;
 			mainThread.ShowError("REFRESH ERROR", "FAILED TO REFRESH TARGETS", o["error"].Value);
 			return;
 		}

@@ -55,6 +55,20 @@ public class PvpTests
 		Assert.Equal(5, Count(Play.Show(), "pvpTargetItemPrefab(Clone)/usernameText"));
 	}
 
+	[Fact]
+	public void ARefreshCanBeTriedAgainAfterAnErrorReply()
+	{
+		Join();
+		var server = UnityEngine.WWW.handler;
+		UnityEngine.WWW.handler = (url, form) => url.EndsWith("/pvp_refresh.php") ? "{\"error\":\"SERVER BUSY\"}" : server(url, form);
+		Play.Do("do PvpTargetListScript OnRefresh");
+		Assert.Contains("popupSubtitle: FAILED TO REFRESH TARGETS", Play.Show());
+		Play.Do("do BasicPopupScript OnClose");
+		UnityEngine.WWW.handler = server;
+		Play.Do("do PvpTargetListScript OnRefresh");
+		Assert.Contains("refreshCounterText: FREE IN 0h 59m", Play.Show());
+	}
+
 	// A tap on the recon button of the target with that name.
 	static void Recon(string name)
 	{
