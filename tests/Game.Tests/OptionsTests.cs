@@ -94,6 +94,21 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void FriendPanelsAnsweredWithAnErrorLeaveNoLoadingScreen()
+	{
+		OpenMoreOptions();
+		var server = WWW.handler;
+		WWW.handler = (url, form) => url.EndsWith("/friends.php") || url.EndsWith("/friends_list.php") ? "{\"error\":\"SERVER BUSY\"}" : server(url, form);
+		Play.Do("do MoreOptionsPanel OnShowInviteFriends");
+		Assert.Contains("popupDesc: SERVER BUSY", Play.Show());
+		Assert.False(Play.Main.loadingScreen.activeSelf);
+		Play.Do("do BasicPopupScript OnClose");
+		Play.Do("do MoreOptionsPanel OnShowFriendsList");
+		Assert.Contains("popupDesc: SERVER BUSY", Play.Show());
+		Assert.False(Play.Main.loadingScreen.activeSelf);
+	}
+
+	[Fact]
 	public void MoreOptionsLinksOpenTheirAddresses()
 	{
 		OpenMoreOptions();

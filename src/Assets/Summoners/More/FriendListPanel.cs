@@ -65,6 +65,7 @@ public class FriendListPanel : MonoBehaviour {
 		string friends = string.Empty;
 		JSONClass returnData = JSONNode.Parse(resultData).AsObject;
 		if(!returnData["error"].Value.Equals(string.Empty)){
+			mainThread.HideNowLoading ();
 			mainThread.ShowError("CONNECTION ERROR", "THERE WAS AN ERROR", returnData["error"].Value);
 			OnBack ();
 			return;

@@ -75,6 +75,7 @@ public class InviteFriendsPanel : MonoBehaviour
         JSONClass N = JSONNode.Parse(strResults).AsObject;
         if(!N["error"].Value.Equals(string.Empty))
         {
+        	mainThread.HideNowLoading();
         	mainThread.ShowError("CONNECTION ERROR", "THERE WAS AN ERROR", N["error"].Value);
         	OnBack();
         	return;
