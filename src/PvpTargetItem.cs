@@ -73,9 +73,9 @@ public class PvpTargetItem : MonoBehaviour
 		usernameText.text = username.ToUpper();
 		pointsText.text = "" + MainThread.formatLongCurrency(points) + " POINTS";
 
-		int currentRank = 1;
+		int currentRank = progressRanks.Count + 1;
 		int minPoints = 0;
-		int maxPoints = int.Parse((string) progressRanks["r0"]);
+		int maxPoints = points;
 		for (int i = 0; i < progressRanks.Count; i++)
 		{
 			int progressPointsReq = int.Parse(progressRanks["r" + i].Value);

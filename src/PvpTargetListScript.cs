@@ -88,9 +88,9 @@ public class PvpTargetListScript : MonoBehaviour
 
 		playerRankInfoUsernameText.text = username.ToUpper();
 		playerRankInfoPointsText.text = "" + MainThread.formatLongCurrency(points) + " POINTS";
-		int currentRank = 1;
+		int currentRank = progressionRanks.Count + 1;
 		int minPoints = 0;
-		int maxPoints = int.Parse((string) progressionRanks["r0"]);
+		int maxPoints = points;
 		for (int i = 0; i < progressionRanks.Count; i++)
 		{
 			int progressPointsReq = int.Parse(progressionRanks["r" + i].Value);

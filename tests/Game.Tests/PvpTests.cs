@@ -43,6 +43,34 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void PointsPastTheLastThresholdShowTheTopTierWithAFullBar()
+	{
+		Join();
+		var server = UnityEngine.WWW.handler;
+		UnityEngine.WWW.handler = (url, form) =>
+		{
+			string answer = server(url, form);
+			if (!url.EndsWith("/pvp_status.php")) return answer;
+			SimpleJSON.JSONClass o = SimpleJSON.JSON.Parse(answer).AsObject, targets = SimpleJSON.JSON.Parse(o["t"].Value).AsObject;
+			for (int i = 0; i < targets.Count; i++)
+			{
+				string[] row = targets[i].Value.Split(':');
+				row[11] = "25000";
+				targets[i] = string.Join(":", row);
+			}
+			o["t"] = targets.ToString();
+			o["bp"] = "25000"; // the last threshold is 20,000
+			return o.ToString();
+		};
+		Play.Do("do PvpListSceneScript Reload");
+		string screen = Play.Show();
+		Assert.Contains("playerRankInfoTierText: Sage Tier", screen);
+		Assert.Equal(5, Count(screen, "pvpTargetItemPrefab(Clone)/tierText: Sage Tier"));
+		Assert.Equal(1f, UnityEngine.Engine.Live().OfType<PvpTargetListScript>().First().playerRankInfoFillBar.fillAmount);
+		Assert.All(UnityEngine.Engine.Live().OfType<PvpTargetItem>(), t => Assert.True(t.pointsFillBar.fillAmount <= 1f));
+	}
+
+	[Fact]
 	public void TheFirstRefreshIsFreeTheNextCostsGems()
 	{
 		Join();
