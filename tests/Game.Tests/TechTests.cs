@@ -44,6 +44,7 @@ public class TechTests
 		Assert.Contains("trophyPanel/totalTrophiesText: 1/29 OBTAINED", s);
 		Assert.Contains("scrollCanvas/trophyMenuItemPrefab(Clone)/levelText: Lv.2", s);
 		Assert.DoesNotContain("levelText: Lv.1", s);
+		Assert.DoesNotContain(UnityEngine.Engine.Roots(), g => g.name == "trophyMenuItemPrefab(Clone)"); // the list's old items went back to the pool
 		Assert.Equal(0, Play.Main.GetChemicals());
 		Play.Do("do TrophyPanel OnToggleRecycle");
 		Play.Do("do TrophyMenuItem OnPurchase");

@@ -61,8 +61,7 @@ public class TrophyPanel : MonoBehaviour {
 
 		// empty up the container
 		for(int j = 0; j < trophyItems.Count; j++) {
-			trophyItems[j].gameObject.transform.SetParent(null);
-			Destroy(trophyItems[j]);
+			trophyItems[j].HideUI();
 		}
 		trophyItems.Clear();
 
