@@ -19,6 +19,8 @@ namespace UnityEngine
 		public string text { get; private set; }
 		public string error { get; private set; }
 
+		public WWW(string url) : this(url, new WWWForm()) { } // a GET: the fields are in the URL's query
+
 		public WWW(string url, WWWForm form)
 		{
 			string answer = null;

@@ -68,17 +68,17 @@ public class GameDataScript : MonoBehaviour
 
     public WWW GET(string url, Dictionary<string, string> getVars, HttpCallbackDelegate successCallback, HttpCallbackDelegate failCallback)
     {
-        var wwwForm = new WWWForm();
+        var query = string.Empty;
 
         if (getVars != null)
         {
             foreach (var entry in getVars)
             {
-                wwwForm.AddField(entry.Key, entry.Value);
+                query += (query == string.Empty ? "?" : "&") + WWW.EscapeURL(entry.Key) + "=" + WWW.EscapeURL(entry.Value);
             }
         }
 
-        WWW www = new WWW(url, wwwForm);
+        WWW www = new WWW(url + query);
         StartCoroutine(WaitForRequest(www, successCallback, failCallback));
         return www;
     }
