@@ -79,6 +79,55 @@ public class TutorialTests
 		Assert.Equal(4, Play.Main.GetTotalSurvivors());
 	}
 
+	// The game closed and started again at the step just reached: no step's reward comes a second time.
+	static void Restart(int state)
+	{
+		Assert.Equal(state, Play.Main.GetTutorialState());
+		double radios = Play.Main.GetItemQty(101);
+		Play.Do("wait 3");
+		Play.NewGame(keepSave: true);
+		Assert.DoesNotContain("popupTitle: HERE'S A REWARD!", Play.Show());
+		Assert.Equal(radios, Play.Main.GetItemQty(101));
+	}
+
+	[Fact]
+	public void ARestartDuringTheTutorialGivesNoStepsRewardAgain()
+	{
+		Play.NewGame();
+		Play.Main.AddFood(20000);
+		Play.Do("do UpgradeSurvivorMenuPanel Show");
+		for (int i = 0; i < 4; i++) Play.Do("do UpgradeSurvivorMenuItem PurchaseUpgrade");
+		Restart(TutorialScript.STATE_UPGRADE_POPULATION);
+		Play.Do("do UpgradeSurvivorMenuPanel Show");
+		Play.Do("do UpgradePopulationMenuItem PurchaseUpgrade");
+		Restart(TutorialScript.STATE_RECRUIT_SURVIVOR);
+		Play.Do("do UpgradeSurvivorMenuPanel Show");
+		Recruit();
+		Restart(TutorialScript.STATE_UPGRADE_LEADER_TO_LEVEL_20);
+		Play.Main.AddFood(20000);
+		Play.Do("do UpgradeSurvivorMenuPanel Show");
+		Play.Do("do UpgradeSurvivorMenuPanel ToggleMultiplier");
+		Play.Do("do UpgradeSurvivorMenuPanel ToggleMultiplier");
+		Play.Do("do " + Leader() + " PurchaseUpgrade");
+		Play.Do("do " + Leader() + " PurchaseUpgrade");
+		Restart(TutorialScript.STATE_RECRUIT_SURVIVOR_2);
+		Play.Main.AddFood(20000);
+		Play.Do("do UpgradeSurvivorMenuPanel Show");
+		Play.Do("do UpgradePopulationMenuItem PurchaseUpgrade");
+		Play.Do("do UpgradePopulationMenuItem PurchaseUpgrade");
+		Recruit();
+		Play.Main.AddMaterials(5000); // so the step gives none, and the headquarters' upgrade leaves less than 5,000
+		Recruit();
+		Play.Do("do UpgradeBuildingMenuPanel Show");
+		Play.Do("do UpgradeBuildingMenuItem PurchaseUpgrade");
+		Assert.True(Play.Main.GetMaterials() < 5000);
+		Restart(TutorialScript.STATE_UPGRADE_HQ);
+		Play.Do("do UpgradeBuildingMenuPanel Show");
+		Finish();
+		Play.Do("do UpgradeBuildingMenuItem PurchaseUpgrade");
+		Restart(TutorialScript.STATE_BUY_STORAGE_YARD);
+	}
+
 	[Fact]
 	public void NotificationsShowOneAtATime()
 	{

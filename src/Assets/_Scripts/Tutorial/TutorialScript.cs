@@ -138,6 +138,7 @@ public class TutorialScript : MonoBehaviour {
 
 	void Check()
 	{
+		int prevState = mainThread.GetTutorialState();
 		//set tutorial state
 		switch(curState)
 		{
@@ -211,7 +212,7 @@ public class TutorialScript : MonoBehaviour {
 				miniNarratorText.text = "<color=#177533>CALYSTA THE SURVIVOR</color>\n	Let's make room for more people. <color=red>INCREASE</color> your <color=#FF6666>POPULATION LIMIT.</color>";
 				UpdateMiniNarratorTalk();
 
-				if(mainThread.GetTutorialState() == STATE_UPGRADE_POPULATION)
+				if(prevState < STATE_UPGRADE_POPULATION)
 				{
 					mainThread.AddFood(2500);
 					mainThread.AddNotification(
@@ -240,7 +241,7 @@ public class TutorialScript : MonoBehaviour {
 				upgradeSurvivorsPanel.bShowPopulationItem = false;
 				upgradeSurvivorsPanel.Refresh();
 
-				if(mainThread.GetTutorialState() == STATE_RECRUIT_SURVIVOR)
+				if(prevState < STATE_RECRUIT_SURVIVOR)
 				{
 					mainThread.AddItem(101, 5);
 					mainThread.AddNotification(
@@ -276,7 +277,7 @@ public class TutorialScript : MonoBehaviour {
 				miniNarratorText.text = "<color=#177533>CALYSTA THE SURVIVOR</color>\n	Survivors gain <color=#990099>PERKS</color> as they level up. Get your <color=#009999>CAMP LEADER</color> to <color=red>Lv.20</color>.";
 				UpdateMiniNarratorTalk();
 				
-				if(mainThread.GetTutorialState() == STATE_UPGRADE_LEADER_TO_LEVEL_20)
+				if(prevState < STATE_UPGRADE_LEADER_TO_LEVEL_20)
 				{
 					mainThread.AddFood(2500);
 					mainThread.AddNotification(
@@ -309,7 +310,7 @@ public class TutorialScript : MonoBehaviour {
 
 				miniNarratorText.text = "<color=#177533>CALYSTA THE SURVIVOR</color>\n	Different classes produce <color=#009999>RESOURCES</color> differently. Get <color=red>4 SURVIVORS</color> in total.";
 				UpdateMiniNarratorTalk();
-				if(mainThread.GetTutorialState() == STATE_RECRUIT_SURVIVOR_2)
+				if(prevState < STATE_RECRUIT_SURVIVOR_2)
 				{
 					mainThread.AddFood(5000);
 					mainThread.AddNotification(
@@ -349,7 +350,7 @@ public class TutorialScript : MonoBehaviour {
 				miniNarratorText.text = "<color=#177533>CALYSTA THE SURVIVOR</color>\n	Some survivors produce 	<color=#009999>MATERIALS</color>. Use it to upgrade your <color=red>BUILDINGS</color>.";
 				UpdateMiniNarratorTalk();
 
-				if(mainThread.GetTutorialState() == STATE_UPGRADE_HQ && mainThread.GetMaterials() < 5000)
+				if(prevState < STATE_UPGRADE_HQ && mainThread.GetMaterials() < 5000)
 				{
 					mainThread.AddMaterials(7500);
 
@@ -388,7 +389,7 @@ public class TutorialScript : MonoBehaviour {
 				UpdateMiniNarratorTalk();
 
 
-				if(mainThread.GetTutorialState() == STATE_BUY_STORAGE_YARD)
+				if(prevState < STATE_BUY_STORAGE_YARD)
 				{
 					mainThread.AddMaterials(10000);
 
