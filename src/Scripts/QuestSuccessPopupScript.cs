@@ -22,6 +22,8 @@ public class QuestSuccessPopupScript : BasicPopupScript {
 
 		lootItems.Clear ();
 		QuestLootMenuItem.Cleanup ();
+		float constHeight = START_Y + ((float) Math.Abs(INTERVAL_Y * Math.Max(3, rewards.Count)) + PADDING_Y);
+		scrollCanvas.GetComponent<RectTransform>().sizeDelta = new Vector2(390, constHeight);
 		int i = 0;
 		foreach (KeyValuePair<int,double> loot in rewards)
 		{
@@ -39,8 +41,6 @@ public class QuestSuccessPopupScript : BasicPopupScript {
 			++i;
 		}
 
-		float constHeight = START_Y + ((float) Math.Abs(INTERVAL_Y * Math.Max(3, lootItems.Count)) + PADDING_Y);
-		scrollCanvas.GetComponent<RectTransform>().sizeDelta = new Vector2(390, constHeight);
 		Show ();
 		Invoke ("ResetScroll", 0.1f);
 	}

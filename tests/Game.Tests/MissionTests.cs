@@ -131,4 +131,19 @@ public class MissionTests
 		Play.Do("wait 80");
 		Assert.False(button.boosterButtonContainer.activeSelf);
 	}
+
+	[Fact]
+	public void AClaimedMissionsRewardsAreLaidOutOnTheListSizedForThem()
+	{
+		Missions();
+		PickMission(0);
+		Play.Do("do BasicConfirmPopupScript OnDecline");
+		EndTime(0, 100);
+		Play.Do("do ActiveQuestMenuItem#0 OnClaim");
+		QuestSuccessPopupScript popup = Engine.Live().OfType<QuestSuccessPopupScript>().First();
+		float top = popup.scrollCanvas.GetComponent<RectTransform>().rect.height / 2;
+		Assert.NotEmpty(QuestLootMenuItem.actives);
+		for (int i = 0; i < QuestLootMenuItem.actives.Count; i++)
+			Assert.Equal(QuestSuccessPopupScript.START_Y + i * QuestSuccessPopupScript.INTERVAL_Y + top, ((QuestLootMenuItem)QuestLootMenuItem.actives[i]).transform.localPosition.y);
+	}
 }
