@@ -303,7 +303,7 @@ public class UpgradeSurvivorMenuItem : MonoBehaviour
             }
             else if (nextPerk >= int.MaxValue)
             {
-                multiplierCost = level + 100;
+                multiplierCost = 100;
             }
             else
             {
