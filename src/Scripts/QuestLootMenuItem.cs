@@ -34,6 +34,7 @@ public class QuestLootMenuItem : MonoBehaviour {
 		// RESET
 		this.lootID = lootID;
 		this.qty = qty;
+		lootIcon.color = COLOR_ENABLED;
 
 		// PREMIUM ITEMS
 		if (lootID == 10106) {
