@@ -196,11 +196,11 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 	}
 
 	public void PurchaseUpgrade() {
-		int characterID = tile.GetBuildingID();
+		int characterID = (tile.GetBuildingIDReplace() != 0) ? tile.GetBuildingIDReplace() : tile.GetBuildingID();
 		AssetManager assetManager = AssetManager.GetInstance ();
 		RoomScript currentRoom = mainThread.GetCurrentRoom();
 		BuildingData buildingData = BuildingDB.GetInstance().GetBuildingData(characterID);
-		int buildingLevel = tile.GetBuildingLevel();
+		int buildingLevel = (tile.GetBuildingIDReplace() != 0) ? 1 : tile.GetBuildingLevel();
 
 		// already under construction?
 		if(tile.GetBuildingEndTime() > 0.0f && tile.GetBuildingEndTime() < MathLibrary.GetNowInSeconds()) {
