@@ -158,7 +158,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 	private void RefreshProgressBar() {
 		AssetManager assetManager = AssetManager.GetInstance();
 		int roomID = mainThread.GetCurrentRoomID();
-		int buildingLevel = tile.GetBuildingLevel();
+		int buildingLevel = (tile.GetBuildingIDReplace() != 0) ? 1 : tile.GetBuildingLevel();
 		bool bConstructing = (tile.GetBuildingIDReplace() != 0);
 
 		// set preoccupied message
