@@ -99,7 +99,6 @@ public class UpgradeBuildingMenuPanel : MenuPanel {
 			Init();
 		}
 
-		totalBuildersText.text = totalConstructions + "/5 Constructions";
 		totalConstructions = 0;
 
 		bool hasNotice = false;
@@ -111,6 +110,7 @@ public class UpgradeBuildingMenuPanel : MenuPanel {
 			if(!hasNotice)
 				hasNotice = upgradeBuildingItems[i].HasNotice ();
 		}
+		totalBuildersText.text = totalConstructions + "/5 Constructions";
 
 		if(roomData.expansionLevel >= roomData.GetMaxExpansions()) {
 
