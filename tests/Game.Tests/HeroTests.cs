@@ -80,6 +80,31 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void FreeResourcesFromAPackAreCreditedAsTheirNamesSay()
+	{
+		NewGameAfterTutorial();
+		var server = UnityEngine.WWW.handler;
+		UnityEngine.WWW.handler = (url, form) => // the pack gives free food and materials
+		{
+			if (!url.EndsWith("/tokens.php")) return server(url, form);
+			SimpleJSON.JSONNode a = SimpleJSON.JSON.Parse(server(url, form));
+			a["rid"] = "-1:-2"; a["hid"] = ""; a["xp"] = "";
+			return a.ToString();
+		};
+		Play.Do("do RoomScript GoToMoreOptions");
+		Play.Do("do MoreOptionsPanel OnShowUnclaimedRewards");
+		Play.Do("do UnclaimedRewardPanel ClaimAll");
+		Play.Do("do MoreOptionsPanel OnBack");
+		Play.Do("do RoomScript GoToTokens");
+		Play.Do("do HeroPackButton#0 OnTap");
+		Play.Do("do TokenSceneScript OnRedeemFP1");
+		Assert.Contains("newHeroPopupPrefab(Clone)/heroNameText: 5,000 FOOD", Play.Show());
+		Play.Do("do NewHeroPopup OnNext");
+		Assert.Contains("newHeroPopupPrefab(Clone)/heroNameText: 2,500 MATERIALS", Play.Show());
+		Assert.Equal(new[] { 5000.0, 2500 }, new[] { Play.Main.GetFood(), Play.Main.GetMaterials() });
+	}
+
+	[Fact]
 	public void HeroForHireIsHiredForGemsAndFriendPointsAreCollectedOnce()
 	{
 		NewGameAfterTutorial();

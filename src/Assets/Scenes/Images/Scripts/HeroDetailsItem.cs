@@ -252,10 +252,10 @@ public class HeroDetailsItem : MonoBehaviour
 
 		switch (resourceID) {
 		case RESOURCE_FOOD:
-			m.AddFood(m.GetFoodPerMinute() * 5);
+			m.AddFood(System.Math.Max(5000, m.GetFoodPerMinute() * 5));
 			break;
 		case RESOURCE_MATERIALS:
-			m.AddMaterials(m.GetMaterialPerMinute() * 5);
+			m.AddMaterials(System.Math.Max(2500, m.GetMaterialPerMinute() * 2.5));
 			break;
 		case RESOURCE_BLUE_RADIO:
 			m.AddItem(102, 1);
