@@ -9,6 +9,8 @@ public class MathLibraryTests
 		for (int i = 0; i < 200; i++) {
 			int n = MathLibrary.Randomize(5, 2);
 			Assert.InRange(n, 2, 5);
+			Assert.InRange(MathLibrary.Randomize(0.5f, 0f), 0f, 0.5f);
+			Assert.InRange(MathLibrary.Randomize(0.0, 0.3), 0.0, 0.3); // a mission's bonus share at Lv.3
 		}
 	}
 

@@ -33,7 +33,7 @@ public class MathLibrary
             min = max;
             max = temp;
         }
-        return min + (MathLibrary.randGen.Next() % (Math.Abs(min - max) + 1));
+        return min + (float)(MathLibrary.randGen.NextDouble() * (max - min));
     }
 
     public static double Randomize(double min, double max)
@@ -44,7 +44,7 @@ public class MathLibrary
             min = max;
             max = temp;
         }
-        return min + (MathLibrary.randGen.Next() % (Math.Abs(min - max) + 1));
+        return min + (MathLibrary.randGen.NextDouble() * (max - min));
     }
 
     public static string ColorToHex(Color32 color)
