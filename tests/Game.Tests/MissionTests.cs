@@ -50,6 +50,18 @@ public class MissionTests
 	}
 
 	[Fact]
+	public void AHarvestersMissionBringsFoodAndMaterialsWithinItsRange()
+	{
+		Missions();
+		Play.Main.StartQuest(0, new ActiveQuestData(2, 5, 100, 1)); // Zombie Stragglers Lv.1, its time up
+		Play.Do("wait 2");
+		Play.Do("do ActiveQuestMenuItem#0 OnClaim");
+		Assert.Contains("lootNameText: EXTRA FOOD", Play.Show());
+		Assert.InRange(Play.Main.GetFood(), 500, 770); // 500 to 700, and up to a tenth more at Lv.1
+		Assert.InRange(Play.Main.GetMaterials(), 500, 550);
+	}
+
+	[Fact]
 	public void AFailedMissionGivesNothingAndFreesItsSlot()
 	{
 		Missions();

@@ -98,12 +98,12 @@ public class ActiveQuestData
         } else if (lootID == -1001)
         {
             techBonus += TechData.GetAdditiveBonus(4001);
-            qty = Math.Ceiling(qty * (1.0 + techBonus));
+            qty = Math.Ceiling(qty * techBonus);
             thread.AddFood(qty);
         } else if (lootID == -1002)
         {
             techBonus += TechData.GetAdditiveBonus(4001);
-            qty = Math.Ceiling(qty * (1.0 + techBonus));
+            qty = Math.Ceiling(qty * techBonus);
             thread.AddMaterials(qty);
         } else if (lootID == 10200)
         {
