@@ -51,6 +51,22 @@ public class CampTests
 	}
 
 	[Fact]
+	public void ABoosterThatEndedWhileTheGameWasClosedPaysItsBoostOnce()
+	{
+		Play.NewGame();
+		AddHarvester();
+		Play.Main.UpgradeSurvivor("0:1", 9);
+		Play.Main.UpgradeTech(4009); // Espresso Maker: the booster makes x2.25
+		Play.Do("wait 3");
+		double food = Play.Main.GetFood(), perTick = Play.Main.GetFoodPerTick(), now = MathLibrary.GetNowInSeconds();
+		GameDataScript.GetInstance().SetPData("lo", "" + (now - 600));
+		GameDataScript.GetInstance().SetPData("bte", "" + (now - 300)); // boosted for the first 5 of the 10 minutes
+		GameDataScript.GetInstance().Save();
+		Play.NewGame(keepSave: true);
+		Assert.InRange((Play.Main.GetFood() - food) / perTick, 100 * 2.25 + 100, 100 * 2.25 + 104);
+	}
+
+	[Fact]
 	public void UpgradeTheLeaderByTheMultiplierAsFoodAllows()
 	{
 		Play.NewGame();

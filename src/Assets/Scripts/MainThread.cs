@@ -1486,8 +1486,9 @@ public class MainThread : MonoBehaviour {
         double time = offlineTime;
         if (lastOnline < boosterTimeEnd && now > boosterTimeEnd) {
             time = boosterTimeEnd - lastOnline;
-            offlineFoodEarning += time * (foodPerTick / GAME_TICK);
-            offlineMaterialEarning += (time / 5) * (materialsPer5Ticks / GAME_TICK);
+            double boost = bRecalculatedWhileBoosted ? 1 : GetBoostMultiplier(); // at a start the rates are already without the boost
+            offlineFoodEarning += time * (foodPerTick / GAME_TICK) * boost;
+            offlineMaterialEarning += (time / 5) * (materialsPer5Ticks / GAME_TICK) * boost;
             lastOnline = boosterTimeEnd;
             Recalculate(false);
             time = now - lastOnline;
@@ -1497,8 +1498,8 @@ public class MainThread : MonoBehaviour {
         if (time > maxOfflineTime) {
             time = maxOfflineTime; // max offline time = 72 hours
         }
-        offlineFoodEarning += offlineFoodEarning + (time * (foodPerTick / GAME_TICK));
-        offlineMaterialEarning += offlineMaterialEarning + ((time / 5) * (materialsPer5Ticks / GAME_TICK));
+        offlineFoodEarning += time * (foodPerTick / GAME_TICK);
+        offlineMaterialEarning += (time / 5) * (materialsPer5Ticks / GAME_TICK);
 
         if (offlineFoodEarning <= 0 && offlineMaterialEarning <= 0) {
             return;
