@@ -1519,7 +1519,7 @@ public class MainThread : MonoBehaviour {
         desc += "+" + formatShortCurrency(offlineMaterialEarning) + " MATERIALS";
         desc += "</color>";
         desc += "!";
-        string subtitle = time < 7 * 24 * 3600 ? "OFFLINE FOR " + formatLongTime((float)offlineTime) : "YOU WERE OFFLINE FOR A WHILE";
+        string subtitle = offlineTime < 7 * 24 * 3600 ? "OFFLINE FOR " + formatLongTime((float)offlineTime) : "YOU WERE OFFLINE FOR A WHILE";
         AddNotification(new NotificationData(
             2,
             "RESOURCES COLLECTED!",
