@@ -147,6 +147,8 @@ public class RoomData {
 
             ApplyBuildingPowers(tile);
         }
+        maxPopulation = (populationLevel) + bonusPopulation;
+        maxSurvivorLevel = maxSurvivorLevelBonus;
 
         MainThread threadInstance = MainThread.GetInstance();
         List<string> survivorIDs = threadInstance.GetRoomSurvivors(roomID);
@@ -177,8 +179,6 @@ public class RoomData {
         totalMaterialPerMinute = Math.Ceiling(TotalMaterialPerMinute);
         totalAP = Math.Ceiling(TotalAttackPower);
         totalSP = Math.Ceiling(TotalSpyPower);
-        maxPopulation = (populationLevel) + bonusPopulation;
-        maxSurvivorLevel = maxSurvivorLevelBonus;
     }
 
     public double GetModifiedAttackPower(SurvivorData data, int survivorLevel) {
