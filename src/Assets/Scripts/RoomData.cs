@@ -69,7 +69,7 @@ public class RoomData {
             case 8: return "#8. Paradise Camp";
             case 9: return "#9. Frontier Camp";
             case 10: return "#10. Last Bastion Camp";
-            default: return "Camp #" + (roomID + 1);
+            default: return "Camp #" + roomID;
         }
     }
 
