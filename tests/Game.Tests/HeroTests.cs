@@ -50,6 +50,23 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void AHeroTakenOffTheTeamTakesItsPowerAlong()
+	{
+		NewGameAfterTutorial();
+		Play.Main.AddHeroXp(5, 1); // Alyona
+		Play.Main.AddHeroXp(8, 1); // Sensei Chen: heroes' attack power +5%
+		Play.Main.AddHeroXp(2, 1); // Horace
+		Play.Do("do RoomScript GoToHeroes");
+		Assign(0, "SetToTeamLeader");
+		Assign(1, "SetToLtCaptain");
+		Assign(1, "SetToPointMan"); // Chen leaves his place empty
+		Assign(2, "SetToPointMan"); // Horace takes Chen's
+		TeamData team = Play.Main.GetTeamData();
+		Assert.Equal(new[] { 5, 0, 2, 0 }, new[] { team.heroID1, team.heroID2, team.heroID3, team.heroID4 });
+		Assert.False(team.HasPower(6));
+	}
+
+	[Fact]
 	public void HeroPacksAreBoughtWithFriendPointsTokensOrGemsAndShowTheirHeroes()
 	{
 		NewGameAfterTutorial();

@@ -39,6 +39,7 @@ public class TeamData
 		powerValue2 = 0f;
 		powerValue3 = 0f;
 		powerValue4 = 0f;
+		heroData1 = heroData2 = heroData3 = heroData4 = null;
 		if(heroID1 > 0)
 		{
 			heroData1 = heroDB.GetHeroData(heroID1);
