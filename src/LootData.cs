@@ -99,7 +99,7 @@ public class LootData
 		}
 		
 		//Effects players men only
-		if(lootType == TYPE_TRINKET)
+		if(lootPower == POWER_ATTACK_POWER_FLAT)
 		{
 			return baseBonus * qty;
 		}
@@ -115,7 +115,7 @@ public class LootData
 		}
 		
 		//Effects players spies only
-		if(lootType == POWER_SPY_POWER_FLAT)
+		if(lootPower == POWER_SPY_POWER_FLAT)
 		{
 			return baseBonus * qty;
 		}

@@ -39,6 +39,15 @@ public class LootTests
 	}
 
 	[Fact]
+	public void FlatLootAddsItsBonusAndPercentLootAShareOfTheBase()
+	{
+		LootDB db = new LootDB();
+		Assert.Equal(2 * 25, db.GetLootData(1029).ComputeSpyPowerBonus(2, 1000)); // Wire Tap, a tool: +25 spy power each
+		Assert.Equal(2 * 25, db.GetLootData(1017).ComputeAttackPowerBonus(2, 1000)); // Steel Sickle, a tool: +25 attack power each
+		Assert.Equal(2 * 0.02 * 1000, db.GetLootData(2017).ComputeAttackPowerBonus(2, 1000), 3); // Firecrackers, a trinket: +2% each
+	}
+
+	[Fact]
 	public void NewColonyIsLockedBelowThreeCampsThenGrantsChemicalXAndResetsTheCamps()
 	{
 		OpenLoot(1);
