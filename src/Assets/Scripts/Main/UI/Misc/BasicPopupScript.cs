@@ -145,8 +145,8 @@ public class BasicPopupScript : MonoBehaviour {
 			actives = new ArrayList();
 		}
 
-		if(pool.Count < BasicConfirmPopupScript.POOL_SIZE) {
-			for(int i = 0; i < BasicConfirmPopupScript.POOL_SIZE; i++) {
+		if(pool.Count < POOL_SIZE) {
+			for(int i = 0; i < POOL_SIZE; i++) {
 				pool.Add(MakeInstance());
 			}
 		}
