@@ -228,6 +228,10 @@ public class ActiveQuestData
             AddToRewardList(rewards, GetClassXP(MathLibrary.Randomize(1, 4)), MathLibrary.Randomize(100.0 + (level * 2.0), 150.0 + (level * 5.0)));
 
             AddToRewardList(rewards, 10007, MathLibrary.Randomize(1, 2));
+            if (mainThread.HasMiniEvent() && !mainThread.IsMiniEventComplete() && mainThread.GetMiniEventType() == (int)MiniEvent.QUEST_COMPLETE)
+            {
+                AddToRewardList(rewards, 10202, 30);
+            }
             return;
         } else if (questData.rarity >= 3)
         {
