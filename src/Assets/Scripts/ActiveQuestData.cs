@@ -107,7 +107,8 @@ public class ActiveQuestData
             thread.AddMaterials(qty);
         } else if (lootID == 10200)
         {
-            thread.AddItem(10000, Math.Ceiling(qty));
+            qty = Math.Ceiling(qty);
+            thread.AddItem(10000, qty);
         } else if (lootID == 10202)
         {
             thread.AddItem(10002, Math.Ceiling(qty));
