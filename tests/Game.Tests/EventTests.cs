@@ -54,15 +54,14 @@ public class EventTests
 	public void TheGatherEventListsShowABlankReplyAsAnErrorAndAskAgain()
 	{
 		JoinGatherEvent();
-		var server = UnityEngine.WWW.handler;
-		UnityEngine.WWW.handler = (url, form) => url.EndsWith("ge_rewards.php") || url.EndsWith("ge_ranks.php") ? " \n" : server(url, form);
+		var undo = Play.Answer(" \n", "ge_rewards.php", "ge_ranks.php");
 		Play.Do("do GatherEventSceneScript OnShowProgressionRewards");
 		Assert.Contains("popupSubtitle: SERVER IS UNAVAILABLE", Play.Show());
 		Play.Do("do BasicPopupScript OnClose");
 		Play.Do("do GatherEventRewardsListScript OnShowLeaderboards");
 		Assert.Contains("popupSubtitle: SERVER IS UNAVAILABLE", Play.Show());
 		Play.Do("do BasicPopupScript OnClose");
-		UnityEngine.WWW.handler = server;
+		undo();
 		Play.Do("do GatherEventRewardsListScript OnShowRankRewards");
 		Assert.Contains("pointsReqText: <color=#00FF4C>RANK #1</color> AT SEASON END", Play.Show());
 		Play.Do("do GatherEventRewardsListScript OnShowLeaderboards");
@@ -106,8 +105,7 @@ public class EventTests
 	{
 		StartAfterTutorial();
 		Play.Do("do QuestMapEventBoss OnTap");
-		var server = UnityEngine.WWW.handler;
-		UnityEngine.WWW.handler = (url, form) => url.EndsWith("qme_move.php") ? "{\"ur\":\"0\",\"pe\":\"10\",\"p\":\"60\",\"n\":\"5\",\"t\":\"0\"}" : server(url, form);
+		Play.Answer("{\"ur\":\"0\",\"pe\":\"10\",\"p\":\"60\",\"n\":\"5\",\"t\":\"0\"}", "qme_move.php");
 		MathLibrary.randGen = new Roll(2);
 		Play.Do("do QuestMapEventSceneScript OnAdvance");
 		Play.Do("wait 5");

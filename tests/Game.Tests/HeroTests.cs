@@ -156,8 +156,7 @@ public class HeroTests
 	public void TheTokensSceneOpensWhenTheServerAnswersItsViewWithAnError()
 	{
 		NewGameAfterTutorial();
-		var server = UnityEngine.WWW.handler;
-		UnityEngine.WWW.handler = (url, form) => url.EndsWith("/hero_for_hire.php") ? "{\"error\":\"SERVER BUSY\"}" : server(url, form);
+		Play.Answer("{\"error\":\"SERVER BUSY\"}", "/hero_for_hire.php");
 		Play.Do("do RoomScript GoToTokens");
 		string screen = Play.Show();
 		Assert.Contains("popupDesc: SERVER BUSY", screen);

@@ -97,8 +97,7 @@ public class OptionsTests
 	public void FriendPanelsAnsweredWithAnErrorLeaveNoLoadingScreen()
 	{
 		OpenMoreOptions();
-		var server = WWW.handler;
-		WWW.handler = (url, form) => url.EndsWith("/friends.php") || url.EndsWith("/friends_list.php") ? "{\"error\":\"SERVER BUSY\"}" : server(url, form);
+		Play.Answer("{\"error\":\"SERVER BUSY\"}", "/friends.php", "/friends_list.php");
 		Play.Do("do MoreOptionsPanel OnShowInviteFriends");
 		Assert.Contains("popupDesc: SERVER BUSY", Play.Show());
 		Assert.False(Play.Main.loadingScreen.activeSelf);

@@ -51,5 +51,14 @@ public static class Play
 
 	public static string Show() { return Do("show"); }
 
+	// From now on the server answers `reply` to the named endpoints and as before to the rest; the action returned
+	// puts its own answers back.
+	public static Action Answer(string reply, params string[] endpoints)
+	{
+		var server = WWW.handler;
+		WWW.handler = (url, form) => Array.Exists(endpoints, e => url.EndsWith(e)) ? reply : server(url, form);
+		return () => WWW.handler = server;
+	}
+
 	public static MainThread Main { get { return MainThread.GetInstance(); } }
 }

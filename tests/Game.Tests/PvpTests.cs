@@ -87,12 +87,11 @@ public class PvpTests
 	public void ARefreshCanBeTriedAgainAfterAnErrorReply()
 	{
 		Join();
-		var server = UnityEngine.WWW.handler;
-		UnityEngine.WWW.handler = (url, form) => url.EndsWith("/pvp_refresh.php") ? "{\"error\":\"SERVER BUSY\"}" : server(url, form);
+		var undo = Play.Answer("{\"error\":\"SERVER BUSY\"}", "/pvp_refresh.php");
 		Play.Do("do PvpTargetListScript OnRefresh");
 		Assert.Contains("popupSubtitle: FAILED TO REFRESH TARGETS", Play.Show());
 		Play.Do("do BasicPopupScript OnClose");
-		UnityEngine.WWW.handler = server;
+		undo();
 		Play.Do("do PvpTargetListScript OnRefresh");
 		Assert.Contains("refreshCounterText: FREE IN 0h 59m", Play.Show());
 	}
@@ -163,15 +162,14 @@ public class PvpTests
 	public void TheRewardsAndLeaderboardListsAskAgainAfterAnErrorReply()
 	{
 		Join();
-		var server = UnityEngine.WWW.handler;
-		UnityEngine.WWW.handler = (url, form) => url.EndsWith("/pvp_rewards.php") || url.EndsWith("/pvp_ranks.php") ? "{\"error\":\"SERVER BUSY\"}" : server(url, form);
+		var undo = Play.Answer("{\"error\":\"SERVER BUSY\"}", "/pvp_rewards.php", "/pvp_ranks.php");
 		Play.Do("do PvpListSceneScript OnShowRanksAndRewards");
 		Assert.Contains("popupSubtitle: REWARD LIST NOT FOUND", Play.Show());
 		Play.Do("do BasicPopupScript OnClose");
 		Play.Do("do PvpRewardsListScript OnShowLeaderboards");
 		Assert.Contains("popupSubtitle: LEADERBOARDS NOT FOUND", Play.Show());
 		Play.Do("do BasicPopupScript OnClose");
-		UnityEngine.WWW.handler = server;
+		undo();
 		Play.Do("do PvpRewardsListScript OnShowRankRewards");
 		Assert.Contains("pointsReqText: <color=#00FF4C>RANK #1</color> AT SEASON END", Play.Show());
 		Play.Do("do PvpRewardsListScript OnShowLeaderboards");
