@@ -139,7 +139,7 @@ public class QuestMapEventRewardsListScript: MonoBehaviour
 			return ;
 		}
 
-		questMapEventScene.state = 2;
+		questMapEventScene.state = QuestMapEventSceneScript.STATE_SHOWING_REWARDS;
 		state = STATE_DEFAULT;
 		if (progressionRewardListPanelTweenHandler == null)
 		{
@@ -167,7 +167,7 @@ public class QuestMapEventRewardsListScript: MonoBehaviour
 			return ;
 		}
 
-		questMapEventScene.state = 2;
+		questMapEventScene.state = QuestMapEventSceneScript.STATE_SHOWING_REWARDS;
 		state = STATE_RANK_REWARDS;
 		if (rankRewardListPanelTweenHandler == null)
 		{
@@ -431,7 +431,7 @@ public class QuestMapEventRewardsListScript: MonoBehaviour
 			return ;
 		}
 
-		questMapEventScene.state = 2;
+		questMapEventScene.state = QuestMapEventSceneScript.STATE_SHOWING_REWARDS;
 		state = STATE_LEADERBOARDS;
 		if (leaderboardsListPanelTweenHandler == null)
 		{

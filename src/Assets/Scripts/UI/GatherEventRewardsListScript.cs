@@ -130,7 +130,7 @@ public class GatherEventRewardsListScript : MonoBehaviour
             return;
         }
 
-        this.gatherEventScene.state = 2;
+        this.gatherEventScene.state = GatherEventSceneScript.STATE_SHOWING_REWARDS;
 
         this.state = STATE_DEFAULT;
 
@@ -160,7 +160,7 @@ public class GatherEventRewardsListScript : MonoBehaviour
             return;
         }
 
-        this.gatherEventScene.state = 2;
+        this.gatherEventScene.state = GatherEventSceneScript.STATE_SHOWING_REWARDS;
 
         this.state = STATE_RANK_REWARDS;
 
@@ -435,7 +435,7 @@ public class GatherEventRewardsListScript : MonoBehaviour
             return;
         }
 
-        this.gatherEventScene.state = 2;
+        this.gatherEventScene.state = GatherEventSceneScript.STATE_SHOWING_REWARDS;
 
         this.state = STATE_LEADERBOARDS;
 
