@@ -77,7 +77,7 @@ public class GatherEventSceneScript : MonoBehaviour
 
 		SimpleJSON.JSONClass obj = SimpleJSON.JSONNode.Parse (text).AsObject;
 
-		double dateStart = double.Parse(obj["st"].Value);
+		double serverTime = double.Parse(obj["st"].Value);
 		double systemT = MathLibrary.GetNowInSeconds ();
 
 		string username = obj["u"].Value;
@@ -104,13 +104,13 @@ public class GatherEventSceneScript : MonoBehaviour
 
 		progressRanks = SimpleJSON.JSONNode.Parse (obj ["gepr"].Value).AsObject;
 		
-		double dateDiff = double.Parse(obj["ds"].Value);
+		double dateStart = double.Parse(obj["ds"].Value);
 		double duration = double.Parse (obj ["d"].Value);
 		
 		bool joined = int.Parse (obj ["j"].Value) > 0;
 		eventPoints = int.Parse (obj ["p"].Value);
 
-		titlePanel.SetData(username, gatherEventID, dateStart, dateDiff, duration);
+		titlePanel.SetData(username, gatherEventID, serverTime, dateStart, duration);
 		rewardsListPanels.SetGatherEventID(gatherEventID);
 		
 		exchangePanel.SetGatherEventID(gatherEventID);
