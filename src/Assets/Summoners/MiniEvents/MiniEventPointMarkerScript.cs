@@ -8,17 +8,17 @@ public class MiniEventPointMarkerScript : MonoBehaviour
 	public Image pointsIcon;
     public GameObject checkMark;
 
-	public void SetData(int miniEventID,string rewardData){
+	public void SetData(int miniEventType,string rewardData){
 		string[] rewardTypeData = rewardData.Split(new char[]{':'});
 		double rewardQty = double.Parse(rewardTypeData[0]);
 		string[] rewardDataArray = rewardTypeData[1].Split(new char[]{'#'});
 		int rewardID = int.Parse(rewardDataArray[0]);
 		int qty = int.Parse (rewardDataArray [1]);
 		int counter = int.Parse (rewardDataArray [2]);
-		SetReward (miniEventID, rewardID, qty, counter);
+		SetReward (miniEventType, rewardID, qty, counter);
 	}
 
-	private void SetReward(int miniEventID,int rewardID,int qty, int counter){
+	private void SetReward(int miniEventType,int rewardID,int qty, int counter){
 		AssetManager a = AssetManager.GetInstance ();
 		switch (rewardID)
         {
@@ -28,7 +28,7 @@ public class MiniEventPointMarkerScript : MonoBehaviour
             case 4: portrait.sprite = a.resourceGemsPhoto;break;
 		}
 		qtyText.text = "x" + qty;
-		switch (miniEventID)
+		switch (miniEventType)
         {
             case MiniEventSceneScript.MINI_EVENT_TYPE_GET_HEROES: pointsIcon.sprite = a.iconMiniEventPoints1; break;
             case MiniEventSceneScript.MINI_EVENT_TYPE_MISSIONS: pointsIcon.sprite = a.iconMiniEventPoints2; break;
