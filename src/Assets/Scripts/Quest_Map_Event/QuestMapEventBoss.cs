@@ -68,7 +68,7 @@ public class QuestMapEventBoss : MonoBehaviour
 	{
 		AssetManager assets = AssetManager.GetInstance();
 		GameObject ciGameObject;
-		ciGameObject = Instantiate(assets.questMapEventBossPrefab.gameObject) as GameObject;
+		ciGameObject = Instantiate(assets.questMapEventBossPrefab.gameObject);
 		QuestMapEventBoss ci = ciGameObject.GetComponent<QuestMapEventBoss>();
 		ci.OnCreate();
 		ci.gameObject.SetActive(false);

@@ -72,7 +72,7 @@ public class GatherEventBoss : MonoBehaviour
     {
         AssetManager assetManager = AssetManager.GetInstance();
 
-        GameObject newObj = (GameObject)GameObject.Instantiate(assetManager.gatherEventBossPrefab.gameObject);
+        GameObject newObj = GameObject.Instantiate(assetManager.gatherEventBossPrefab.gameObject);
 
         GatherEventBoss temp = newObj.GetComponent<GatherEventBoss>();
         temp.OnCreate();
