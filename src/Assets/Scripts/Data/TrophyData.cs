@@ -71,26 +71,26 @@ public class TrophyData
     public bool AffectsClass(int classType)
     {
 		//BOOST ALL SURVIVORS
-		if(type == 1) {
+		if(type == TYPE_BOOST_ALL_SURVIVORS) {
 			return true;
 		}
 
         switch (type)
         {
             case TYPE_BOOST_ALL_LEADERS:
-                return classType == 0;
+                return classType == Utilities.CLASS_LEADER;
 
             case TYPE_BOOST_ALL_HARVESTERS:
-                return classType == 1;
+                return classType == Utilities.CLASS_HARVESTER;
 
             case TYPE_BOOST_ALL_BUILDERS:
-                return classType == 2;
+                return classType == Utilities.CLASS_BUILDER;
 
             case TYPE_BOOST_ALL_GUARDIANS:
-                return classType == 3;
+                return classType == Utilities.CLASS_GUARDIAN;
 
             case TYPE_BOOST_ALL_SCAVENGERS:
-                return classType == 4;
+                return classType == Utilities.CLASS_SCAVENGER;
 
             default:
                 return false;

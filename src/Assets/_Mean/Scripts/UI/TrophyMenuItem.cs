@@ -65,48 +65,48 @@ public class TrophyMenuItem : MonoBehaviour {
 		
 		double power = data.GetPower(trophyLevel) * 100.0;
 		double powerNext = data.GetPower(trophyLevel + 1) * 100.0;
-		if (data.subType == 3) {
+		if (data.subType == TrophyData.SUBTYPE_ATTACK_POWER) {
 			powerIcon.sprite = assets.iconAP;
 			
 			powerText.text = "<color=#99D9EA>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 1 || data.subType == 0) {
+		else if (data.subType == TrophyData.SUBTYPE_FOOD || data.subType == TrophyData.SUBTYPE_TAP) {
 			powerIcon.sprite = assets.iconFood;
 			powerText.text = "<color=#FF8400>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 2) {
+		else if (data.subType == TrophyData.SUBTYPE_MATERIALS) {
 			powerIcon.sprite = assets.iconMaterial;
 			powerText.text = "<color=#00A0FF>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 8) {
+		else if (data.subType == TrophyData.SUBTYPE_RED_TECH_PLANS) {
 			powerIcon.sprite = assets.iconRedTechPlan;
 			powerText.text = "<color=red>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 9) {
+		else if (data.subType == TrophyData.SUBTYPE_PINK_TECH_PLANS) {
 			powerIcon.sprite = assets.iconPinkTechPlan;
 			powerText.text = "<color=magenta>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 7) {
+		else if (data.subType == TrophyData.SUBTYPE_BLUE_TECH_PLANS) {
 			powerIcon.sprite = assets.iconBlueTechPlan;
 			powerText.text = "<color=#6652FF>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 6) {
+		else if (data.subType == TrophyData.SUBTYPE_GREEN_TECH_PLANS) {
 			powerIcon.sprite = assets.iconGreenTechPlan;
 			powerText.text = "<color=green>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 5) {
+		else if (data.subType == TrophyData.SUBTYPE_TEAL_TECH_PLANS) {
 			powerIcon.sprite = assets.iconTealTechPlan;
 			powerText.text = "<color=#00FFFF>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 4) {
+		else if (data.subType == TrophyData.SUBTYPE_SPY_POWER) {
 			powerIcon.sprite = assets.iconSpy;
 			powerText.text = "<color=#EEE246>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 10) {
+		else if (data.subType == TrophyData.SUBTYPE_STORAGE) {
 			powerIcon.sprite = assets.iconStorage;
 			powerText.text = "<color=#B9824C>+"+MainThread.formatTinyCurrency(power)+"%</color><color=#00FF00> => +"+MainThread.formatTinyCurrency(powerNext)+"%</color>";
 		}
-		else if (data.subType == 11) {
+		else if (data.subType == TrophyData.SUBTYPE_BUILDING_TIME_REDUCE) {
 			power = data.GetPower(trophyLevel);
 			powerNext = data.GetPower(trophyLevel+1);
 			powerIcon.sprite = assets.iconTime;

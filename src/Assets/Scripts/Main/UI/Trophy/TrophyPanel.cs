@@ -144,8 +144,8 @@ public class TrophyPanel : MonoBehaviour {
 		totalChemicalsText.text = "" + MainThread.formatLongCurrency(mainThread.GetChemicals());
 		totalGemsText.text = "" + MainThread.formatLongCurrency(mainThread.GetGems());
 		newTrophyCostText.text = "" + MainThread.formatTinyCurrency(GetNextTrophyCost());
-		totalTrophiesText.text = mainThread.GetTrophies().Count + "/" + 29 + " OBTAINED";
-		buyTrophyButton.SetActive(mainThread.GetTrophies().Count < 29);
+		totalTrophiesText.text = mainThread.GetTrophies().Count + "/" + TrophyDB.MAX_TROPHIES + " OBTAINED";
+		buyTrophyButton.SetActive(mainThread.GetTrophies().Count < TrophyDB.MAX_TROPHIES);
 
 		container.normalizedPosition = new Vector2(0, 1);
 		gameObject.SetActive(true);
