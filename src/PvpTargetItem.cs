@@ -62,8 +62,8 @@ public class PvpTargetItem : MonoBehaviour
 			heroType = 1;
 		if (level < 1)
 			level = 1;
-		else if (level > 12)
-			level = 12;
+		else if (level > HeroData.MAX_LEVEL)
+			level = HeroData.MAX_LEVEL;
 		HeroDB heroDb = HeroDB.GetInstance();
 		HeroData heroData = heroDb.GetHeroData(heroType);
 		portrait.sprite = HeroDB.GetHeroPortrait(heroType);

@@ -73,7 +73,7 @@ public class PvpBattleData
 	{
 		TeamData teamData = MainThread.GetInstance().GetTeamData();
 		double power = targetAttackPower * (bCrippled ? 0.5 : 1);
-		if(teamData.HasPower(20)) power *= 1 - teamData.GetPowerValue(20);
+		if(teamData.HasPower(HeroData.POWER_PLUS_REDUCE_AP_PERCENT)) power *= 1 - teamData.GetPowerValue(HeroData.POWER_PLUS_REDUCE_AP_PERCENT);
 		return power;
 	}
 
@@ -81,7 +81,7 @@ public class PvpBattleData
 	{
 		TeamData teamData = MainThread.GetInstance().GetTeamData();
 		double power = targetSpyPower;
-		if(teamData.HasPower(11)) power *= 1 - teamData.GetPowerValue(11);
+		if(teamData.HasPower(HeroData.POWER_PLUS_REDUCE_SP_PERCENT)) power *= 1 - teamData.GetPowerValue(HeroData.POWER_PLUS_REDUCE_SP_PERCENT);
 		return power;
 	}
 
@@ -97,7 +97,7 @@ public class PvpBattleData
 		bool bWin = Roll(GetPlayerSpyPower(), GetTargetSpyPower());
 		if(bWin) bCrippled = true;
 		TeamData teamData = MainThread.GetInstance().GetTeamData();
-		if(teamData.HasPower(17) && MathLibrary.randGen.NextDouble() < teamData.GetPowerValue(17)) bHeartbreaker = true;
+		if(teamData.HasPower(HeroData.POWER_HEARTBREAKER) && MathLibrary.randGen.NextDouble() < teamData.GetPowerValue(HeroData.POWER_HEARTBREAKER)) bHeartbreaker = true;
 		Recon();
 		return bWin;
 	}

@@ -147,19 +147,19 @@ public class PvpRewardInfoItem : MonoBehaviour
         switch (rewardID)
         {
 
-            case 1:
+            case TeamData.PVP_REWARD_FP:
                 portrait = am.resourceFpTokensPhoto;
                 break;
-            case 2:
+            case TeamData.PVP_REWARD_ELITE_TOKENS:
                 portrait = am.resourceEliteTokensPhoto;
                 break;
-            case 3:
+            case TeamData.PVP_REWARD_SUPER_TOKENS:
                 portrait = am.resourceSuperTokensPhoto;
                 break;
-            case 4:
+            case TeamData.PVP_REWARD_GEMS:
                 portrait = am.resourceGemsPhoto;
                 break;
-            case 5:
+            case TeamData.PVP_REWARD_HERO_ID:
                 HeroDB hDB = HeroDB.GetInstance();
                 HeroData hData = hDB.GetHeroData(counter);
 

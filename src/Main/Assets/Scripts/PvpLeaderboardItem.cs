@@ -85,9 +85,9 @@ public class PvpLeaderboardItem : MonoBehaviour
 		{
 			level = 1;
 		}
-		else if(level > 12)
+		else if(level > HeroData.MAX_LEVEL)
 		{
-			level = 12;
+			level = HeroData.MAX_LEVEL;
 		}
 
 		HeroDB heroDB = HeroDB.GetInstance();

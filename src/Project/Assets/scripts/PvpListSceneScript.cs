@@ -246,9 +246,9 @@ public class PvpListSceneScript : MonoBehaviour
         }
 
         mainThread.ComputeBattleTokens();
-        totalTokensText.text = "" + mainThread.GetBattleTokens() + "/" + 200;
+        totalTokensText.text = "" + mainThread.GetBattleTokens() + "/" + MainThread.MAX_BATTLE_TOKENS;
 
-        if (mainThread.GetBattleTokens() >= 200)
+        if (mainThread.GetBattleTokens() >= MainThread.MAX_BATTLE_TOKENS)
         {
             tokensCounterText.text = "MAXED OUT";
         }

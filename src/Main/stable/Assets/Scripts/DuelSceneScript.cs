@@ -180,9 +180,9 @@ public class DuelSceneScript : MonoBehaviour
 
 		mainThread.ComputeBattleTokens();
 
-		tokensText.text = mainThread.GetBattleTokens() + "/" + 200;
+		tokensText.text = mainThread.GetBattleTokens() + "/" + MainThread.MAX_BATTLE_TOKENS;
 
-		if(mainThread.GetBattleTokens() >= 200)
+		if(mainThread.GetBattleTokens() >= MainThread.MAX_BATTLE_TOKENS)
 		{
 			tokensCounterText.text = "MAXED OUT";
 		}
@@ -468,9 +468,9 @@ public class DuelSceneScript : MonoBehaviour
 				{
 					TeamData teamData = mThread.GetTeamData();
 
-					if(teamData.HasPower(21))
+					if(teamData.HasPower(HeroData.POWER_GAS_SIPHON))
 					{
-						int gain = (int)teamData.GetPowerValue(21);
+						int gain = (int)teamData.GetPowerValue(HeroData.POWER_GAS_SIPHON);
 
 						if(mThread.GetEnergy() + gain > mThread.GetMaxEnergy())
 						{
