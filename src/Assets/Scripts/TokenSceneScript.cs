@@ -698,7 +698,7 @@ public class TokenSceneScript : MonoBehaviour
 			mainThread.AddHeroXp(hid, heroXpGained);
 	    }
 		
-		if (mainThread.HasMiniEvent() && !mainThread.IsMiniEventComplete() && mainThread.GetMiniEventType() == 0)
+		if (mainThread.HasMiniEvent() && !mainThread.IsMiniEventComplete() && mainThread.GetMiniEventType() == MiniEventSceneScript.MINI_EVENT_TYPE_GET_HEROES)
 		{
 			HeroDB heroDB = HeroDB.GetInstance ();
 			
@@ -716,19 +716,19 @@ public class TokenSceneScript : MonoBehaviour
 				
 				switch (hData.rarity)
 				{
-					case 1:
+					case HeroData.RARITY_COMMON:
 						collected += 50;
 						break;
 					
-					case 2:
+					case HeroData.RARITY_UNCOMMON:
 						collected += 125;
 						break;
 					
-					case 3:
+					case HeroData.RARITY_RARE:
 						collected += 500;
 						break;
 					
-					case 4:
+					case HeroData.RARITY_LEGENDARY:
 						collected += 2000;
 						break;
 				}
