@@ -108,7 +108,7 @@ public class PvpTargetItem : MonoBehaviour
 	public static PvpTargetItem MakeInstance()
 	{
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject obj = (GameObject)Instantiate(assetManager.pvpTargetItemPrefab.gameObject);
+		GameObject obj = Instantiate(assetManager.pvpTargetItemPrefab.gameObject);
 		PvpTargetItem instance = obj.GetComponent<PvpTargetItem>();
 		instance.OnCreate();
 		instance.gameObject.SetActive(false);

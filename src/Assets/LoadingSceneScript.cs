@@ -166,9 +166,9 @@ public class LoadingSceneScript : MonoBehaviour
 			return;
 		}
 
-		string id			= (string) arrResponse[0];
-		string _token		= (string) arrResponse[1];
-		string coupled		= (string) arrResponse[2];
+		string id			= arrResponse[0];
+		string _token		= arrResponse[1];
+		string coupled		= arrResponse[2];
 		bool useCloud 		= (int.Parse(arrResponse[3]) > 0);
 		int releaseID		= int.Parse(arrResponse[4]);
 

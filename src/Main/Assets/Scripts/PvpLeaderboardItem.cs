@@ -154,7 +154,7 @@ public class PvpLeaderboardItem : MonoBehaviour
 	public static PvpLeaderboardItem MakeInstance()
 	{      
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject instance = (GameObject)GameObject.Instantiate(assetManager.pvpLeaderboardItemPrefab.gameObject);
+		GameObject instance = GameObject.Instantiate(assetManager.pvpLeaderboardItemPrefab.gameObject);
 		PvpLeaderboardItem pvpLeaderboardItem = instance.GetComponent<PvpLeaderboardItem>();
 		pvpLeaderboardItem.OnCreate();
 		pvpLeaderboardItem.gameObject.SetActive(false);

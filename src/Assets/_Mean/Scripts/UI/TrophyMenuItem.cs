@@ -178,7 +178,7 @@ public class TrophyMenuItem : MonoBehaviour {
 	private static TrophyMenuItem MakeInstance() {
 		AssetManager assets = AssetManager.GetInstance();
 		
-		GameObject obj = (GameObject) Instantiate(assets.trophyMenuItemPrefab.gameObject);
+		GameObject obj = Instantiate(assets.trophyMenuItemPrefab.gameObject);
 		TrophyMenuItem result = obj.GetComponent<TrophyMenuItem>();
 		result.OnCreate();
 		result.gameObject.SetActive(false);
