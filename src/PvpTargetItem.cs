@@ -44,29 +44,29 @@ public class PvpTargetItem : MonoBehaviour
 	{
 		this.data = data;
 		string[] dataSplit = data.Split(new char[]{ ':' });
-		double power = double.Parse(dataSplit[0]);
-		double summedPropose = double.Parse(dataSplit[1]);
-		int heroType = int.Parse(dataSplit[2]);
+		double attackPower = double.Parse(dataSplit[0]);
+		double spyPower = double.Parse(dataSplit[1]);
+		int heroID = int.Parse(dataSplit[2]);
 		int level = int.Parse(dataSplit[3]);
-		int attack = int.Parse(dataSplit[4]);
-		int defense = int.Parse(dataSplit[5]);
-		int hp = int.Parse(dataSplit[6]);
-		int skill = int.Parse(dataSplit[7]);
-		int element = int.Parse(dataSplit[8]);
-		int shards = int.Parse(dataSplit[9]);
+		int heroID2 = int.Parse(dataSplit[4]);
+		int level2 = int.Parse(dataSplit[5]);
+		int heroID3 = int.Parse(dataSplit[6]);
+		int level3 = int.Parse(dataSplit[7]);
+		int heroID4 = int.Parse(dataSplit[8]);
+		int level4 = int.Parse(dataSplit[9]);
 		string username = dataSplit[10];
 		int points = int.Parse(dataSplit[11]);
 		float wins = int.Parse(dataSplit[12]); // only used for recon button display
 		userID = int.Parse(dataSplit[13]);
-		if (heroType < 1)
-			heroType = 1;
+		if (heroID < 1)
+			heroID = 1;
 		if (level < 1)
 			level = 1;
 		else if (level > HeroData.MAX_LEVEL)
 			level = HeroData.MAX_LEVEL;
 		HeroDB heroDb = HeroDB.GetInstance();
-		HeroData heroData = heroDb.GetHeroData(heroType);
-		portrait.sprite = HeroDB.GetHeroPortrait(heroType);
+		HeroData heroData = heroDb.GetHeroData(heroID);
+		portrait.sprite = HeroDB.GetHeroPortrait(heroID);
 		frame.sprite = HeroDB.GetHeroFrame(heroData.rarity);
 		levelBg.sprite = HeroDB.GetHeroLevelBg(heroData.rarity);
 		levelText.text = "" + level;

@@ -50,8 +50,8 @@ public class PvpLeaderboardItem : MonoBehaviour
 			arr = data.Split(Char.Parse(":"));
 		}
 
-		double gold = Double.Parse(arr[0]);
-		double revenue = Double.Parse(arr[1]);
+		double attackPower = Double.Parse(arr[0]);
+		double spyPower = Double.Parse(arr[1]);
 
 		int heroID = int.Parse(arr[2]);
 		int level = int.Parse(arr[3]);
