@@ -98,21 +98,21 @@ public class PvpListSceneScript : MonoBehaviour
         double serverTime = double.Parse(data["st"].Value);
         int _battleTokens = int.Parse(data["bt"].Value);
         double lastTime = double.Parse(data["lt"].Value);
-        int totalDaysOfChanges = int.Parse(data["tt"].Value);
+        int nextTokenTimeout = int.Parse(data["tt"].Value);
 
         double currentTime = MathLibrary.GetNowInSeconds();
 
         double localTime = MathLibrary.AdjustToLocalTime(currentTime, serverTime, lastTime);
-        mainThread.SetBattleTokens(_battleTokens, localTime, totalDaysOfChanges);
+        mainThread.SetBattleTokens(_battleTokens, localTime, nextTokenTimeout);
 
 
-        double _secondsSinceLastRewardsClaim = double.Parse(data["lr"].Value);
+        double _lastRefresh = double.Parse(data["lr"].Value);
 
         string _nickname = data["u"].Value;
         mainThread.SetUsername(_nickname);
 
-        int _rewardsClaimed = int.Parse(data["rc"].Value);
-        double _expirationOfClaimTime = double.Parse(data["rt"].Value);
+        int _refreshCost = int.Parse(data["rc"].Value);
+        double _refreshTimeout = double.Parse(data["rt"].Value);
 
         int _gems = int.Parse(data["g"].Value);
         mainThread.SetGems(_gems);
@@ -138,7 +138,7 @@ public class PvpListSceneScript : MonoBehaviour
         double pvpDateStart = double.Parse(data["ds"].Value);
 
         double pvpTimeLeft = double.Parse(data["d"].Value);
-        bool _bPvpEnded = (int.Parse(data["j"].Value) > 0) ? (true) : (false); 
+        bool _bJoined = (int.Parse(data["j"].Value) > 0) ? (true) : (false); 
 
         int _currentBattlePoints = int.Parse(data["bp"].Value);
         mainThread.SetBattlePoints(_currentBattlePoints);
@@ -147,7 +147,7 @@ public class PvpListSceneScript : MonoBehaviour
             pvpDateStart, pvpTimeLeft);
         rewardsListPanels.SetPvpEventID(_currentEventID);
 
-        if (!_bPvpEnded)
+        if (!_bJoined)
         {
             // no scores yet, submit our score
             Refresh();
@@ -162,7 +162,7 @@ public class PvpListSceneScript : MonoBehaviour
             Refresh();
 
             currentListPanel.SetTargets(_nickname, _currentEventID, _currentBattlePoints, targets, progressRanks,
-                serverTime, _secondsSinceLastRewardsClaim, _expirationOfClaimTime, _rewardsClaimed);
+                serverTime, _lastRefresh, _refreshTimeout, _refreshCost);
 
             ShowTargetList();
 

@@ -296,16 +296,16 @@ public class DuelSceneScript : MonoBehaviour
 		int playerWins = int.Parse(dataNode["w"].Value);
 
 		int battleTokens = int.Parse(dataNode["bt"].Value);
-		double localTime = double.Parse(dataNode["st"].Value);
-		double localTimeRecorded = double.Parse(dataNode["lt"].Value);
-		int maxBattleTokens = int.Parse(dataNode["tt"].Value);
+		double serverTime = double.Parse(dataNode["st"].Value);
+		double lastTime = double.Parse(dataNode["lt"].Value);
+		int nextTokenTimeout = int.Parse(dataNode["tt"].Value);
 
 		double timeAtStart = MathLibrary.GetNowInSeconds();
 
-		double timeOffset = MathLibrary.AdjustToLocalTime(timeAtStart, localTime, localTimeRecorded);
+		double localTime = MathLibrary.AdjustToLocalTime(timeAtStart, serverTime, lastTime);
 		bool hasUnclaimedRewards = int.Parse(dataNode["ur"].Value) > 0;
 
-		mThread.SetBattleTokens(battleTokens, timeOffset, maxBattleTokens);
+		mThread.SetBattleTokens(battleTokens, localTime, nextTokenTimeout);
 		mThread.SetBattlePoints(battlePointsEarned);
 		
 		if(hasUnclaimedRewards)
@@ -415,13 +415,13 @@ public class DuelSceneScript : MonoBehaviour
 		int playerWins = int.Parse(dataNode["w"].Value);
 
 		int battleTokens = int.Parse(dataNode["bt"].Value);
-		double localTime = double.Parse(dataNode["st"].Value);
-		double localTimeRecorded = double.Parse(dataNode["lt"].Value);
-		int maxBattleTokens = int.Parse(dataNode["tt"].Value);
+		double serverTime = double.Parse(dataNode["st"].Value);
+		double lastTime = double.Parse(dataNode["lt"].Value);
+		int nextTokenTimeout = int.Parse(dataNode["tt"].Value);
 
 		double timeAtStart = MathLibrary.GetNowInSeconds();
 		
-		double timeOffset = MathLibrary.AdjustToLocalTime(timeAtStart, localTime, localTimeRecorded);
+		double localTime = MathLibrary.AdjustToLocalTime(timeAtStart, serverTime, lastTime);
 
 		bool hasUnclaimedRewards = int.Parse(dataNode["ur"].Value) > 0;
 
@@ -438,7 +438,7 @@ public class DuelSceneScript : MonoBehaviour
 			}
 		}
 
-		mThread.SetBattleTokens(battleTokens, timeOffset, maxBattleTokens);
+		mThread.SetBattleTokens(battleTokens, localTime, nextTokenTimeout);
 		mThread.SetBattlePoints(battlePointsEarned);
 		
 		if(hasUnclaimedRewards)
