@@ -80,7 +80,7 @@ public class MoreOptionsPanel : MonoBehaviour
 		MainThread mainThread = MainThread.GetInstance();
 		lootNotice.SetActive(mainThread.HasNewLoot());
 		trophyNotice.SetActive(mainThread.GetChemicals() >= TrophyPanel.GetNextTrophyCost() );
-		softResetNotice.SetActive(mainThread.GetTotalRooms() >= 3 );
+		softResetNotice.SetActive(mainThread.GetTotalRooms() >= MainThread.MINIMUM_ROOMS_TO_SOFT_RESET );
 		unclaimedRewardNotice.SetActive(mainThread.HasUnclaimedRewards() );
 		container.normalizedPosition = new Vector2(0,1);
 		

@@ -66,7 +66,7 @@ public class SoftResetPanel : MonoBehaviour
 	private void Refresh()
 	{
 		MainThread mainThread = MainThread.GetInstance();
-		if(mainThread.GetTotalRooms() >= 3)
+		if(mainThread.GetTotalRooms() >= MainThread.MINIMUM_ROOMS_TO_SOFT_RESET)
 		{
 			lockButton.SetActive(false);
 			normalResetButton.SetActive(true);
@@ -121,7 +121,7 @@ public class SoftResetPanel : MonoBehaviour
 	    	"BUILD MORE CAMPS",
 			assetManager.iconChemical,
 			assetManager.newRoomPhoto,
-			"NEEDS " + 3 + " CAMPS MINIMUM",
+			"NEEDS " + MainThread.MINIMUM_ROOMS_TO_SOFT_RESET + " CAMPS MINIMUM",
 			"Not enough camps. Build more buildings and expand your camps to unlock a new colony.");
 	    popup.transform.SetParent(gameObject.transform);
 		popup.gameObject.SetActive(true);
