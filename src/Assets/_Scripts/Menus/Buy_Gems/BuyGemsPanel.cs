@@ -128,8 +128,8 @@ public class BuyGemsPanel : MonoBehaviour
 		
 		
 		mainThread.ComputeBattleTokens();
-		tokensText.text = mainThread.GetBattleTokens() + "/" + 200;
-		if(mainThread.GetBattleTokens() >= 200)
+		tokensText.text = mainThread.GetBattleTokens() + "/" + MainThread.MAX_BATTLE_TOKENS;
+		if(mainThread.GetBattleTokens() >= MainThread.MAX_BATTLE_TOKENS)
 		{
 			tokensCounterText.text = "MAXED OUT";
 		}
