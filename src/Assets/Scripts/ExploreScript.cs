@@ -385,7 +385,7 @@ public class ExploreScript : MonoBehaviour {
 			handPointer1.SetActive(false);
 			handPointer2.SetActive(false);
 			// Display notification.
-			mainThread.AddNotification(new NotificationData(8, "MISSIONS TAKE TIME", 
+			mainThread.AddNotification(new NotificationData(NotificationData.TYPE_HELP, "MISSIONS TAKE TIME", 
 				AssetManager.GetInstance().iconAP, 
 				AssetManager.GetInstance().failQuestPhoto, 	
 				"COME BACK HERE LATER", 
@@ -541,7 +541,7 @@ public class ExploreScript : MonoBehaviour {
 		} else {
 			AssetManager.PlayPowerDownSFX();
 			AssetManager assets = AssetManager.GetInstance();
-			BasicPopupScript popup = MainThread.MakeNotificationPopup(0, "MISSION FAILED!", assets.iconMonsterPower, assets.failQuestPhoto, "YOU FAILED THE MISSION", 
+			BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_ERROR, "MISSION FAILED!", assets.iconMonsterPower, assets.failQuestPhoto, "YOU FAILED THE MISSION", 
 					"Level up your survivors in order to succeed in more missions!");
 			popup.transform.SetParent((this.gameObject.transform));
 			popup.gameObject.SetActive(true);
@@ -660,7 +660,7 @@ public class ExploreScript : MonoBehaviour {
 		if (moveTokensFound < 1) return;
 
 		AssetManager assetManager = AssetManager.GetInstance();
-		mainThread.AddNotification(new NotificationData(2, "GOT MOVE TOKENS", 
+		mainThread.AddNotification(new NotificationData(NotificationData.TYPE_REWARD, "GOT MOVE TOKENS", 
 			assetManager.iconEventPoints, 
 			assetManager.moveTokensPhoto, 	
 			"FOUND " + MainThread.formatLongCurrency(moveTokensFound) + " MOVE TOKENS", 

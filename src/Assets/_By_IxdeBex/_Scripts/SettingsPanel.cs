@@ -145,7 +145,7 @@ public class SettingsPanel : MonoBehaviour
 	void OnCloudSaveSuccess(WWW data)
     {
     	AssetManager assetManager = AssetManager.GetInstance();
-	    BasicPopupScript popup = MainThread.MakeNotificationPopup(1,
+	    BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_DEFAULT,
 	    	"UPLOADING TO CLOUD",
 			assetManager.iconSuccess,
 			assetManager.startQuestPhoto,
@@ -160,7 +160,7 @@ public class SettingsPanel : MonoBehaviour
     void OnCloudSaveFail(WWW data)
     {
     	AssetManager assetManager = AssetManager.GetInstance();
-	    BasicPopupScript popup = MainThread.MakeNotificationPopup(1,
+	    BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_DEFAULT,
 	    	"UPLOADING TO CLOUD",
 			assetManager.iconSuccess,
 			assetManager.failQuestPhoto,

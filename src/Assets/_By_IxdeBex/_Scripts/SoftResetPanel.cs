@@ -117,7 +117,7 @@ public class SoftResetPanel : MonoBehaviour
 	{
 		AssetManager.PlayClickAltSFX();
 		AssetManager assetManager = AssetManager.GetInstance();
-	    BasicPopupScript popup = MainThread.MakeNotificationPopup(0,
+	    BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_ERROR,
 	    	"BUILD MORE CAMPS",
 			assetManager.iconChemical,
 			assetManager.newRoomPhoto,
@@ -153,7 +153,7 @@ public class SoftResetPanel : MonoBehaviour
 	    MainThread mainThread = MainThread.GetInstance();
 	    double gainedChems = mainThread.PerformSoftReset(true);
 	    mainThread.GoToRoom(0,
-	    	new NotificationData(2,
+	    	new NotificationData(NotificationData.TYPE_REWARD,
 	    	"FOUND NEW COLONY",
 			assetManager.iconChemical,
 			assetManager.freeChemicalPhoto,
