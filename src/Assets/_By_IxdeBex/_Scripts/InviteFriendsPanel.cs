@@ -222,7 +222,7 @@ public class InviteFriendsPanel : MonoBehaviour
         	return;
         }
 
-        string friendName = (string)N["u"].Value;
+        string friendName = N["u"].Value;
         //Codes
         friendCodeText.text = N["fc"].Value;
         totalFriendsText.text = N["q"].Value + "/50 TOTAL FRIENDS";

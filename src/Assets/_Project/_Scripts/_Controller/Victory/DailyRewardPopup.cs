@@ -176,7 +176,7 @@ public class DailyRewardPopup : MonoBehaviour {
 	
 	public static DailyRewardPopup MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject instance = (GameObject)GameObject.Instantiate(assetManager.dailyRewardPopupPrefab.gameObject);
+		GameObject instance = GameObject.Instantiate(assetManager.dailyRewardPopupPrefab.gameObject);
 		DailyRewardPopup item = instance.GetComponent<DailyRewardPopup>();
 		item.OnCreate ();
 		item.gameObject.SetActive(false);
