@@ -86,8 +86,7 @@ public class ExploreScript : MonoBehaviour {
 		mainThread.SetCurrentExplore(this);
 
 		// Calculate the attack power index.
-		double tmpAttackPower = mainThread.GetTotalAttackPower();
-		currentAttackPowerIndex = tmpAttackPower;
+		currentAttackPowerIndex = mainThread.GetTotalAttackPower();
 		if (currentAttackPowerIndex < 25) currentAttackPowerIndex = 25;
 
 		// Generate the menu items in the 'CURRENT' list.
