@@ -108,7 +108,7 @@ public class NewHeroPopup : MonoBehaviour {
 			case HeroDetailsItem.RESOURCE_GOLDEN_RADIO:
 			case HeroDetailsItem.RESOURCE_BASIC_RADIO:
 			case HeroDetailsItem.RESOURCE_3_GAS:
-				SetResourceID((int)heroID);
+				SetResourceID(heroID);
 				return;
 
 			case HeroDetailsItem.RESOURCE_DOG_TAGS:
@@ -121,7 +121,7 @@ public class NewHeroPopup : MonoBehaviour {
 		heroDb = HeroDB.GetInstance();
 		am = AssetManager.GetInstance();
 
-		HeroData heroData = heroDb.GetHeroData((int)heroID);
+		HeroData heroData = heroDb.GetHeroData(heroID);
 
 		heroLevel = HeroData.GetHeroLevel(xp);
 		newLevel = HeroData.GetHeroLevel(xp+xpGained);
@@ -143,7 +143,7 @@ public class NewHeroPopup : MonoBehaviour {
 		this.rarityText.text = HeroDB.GetRarityName(heroData.rarity)+" Hero";
 
 		this.heroFrame.sprite = HeroDB.GetHeroFrame(heroData.rarity);
-		this.heroPortrait.sprite = HeroDB.GetHeroPortrait((int)heroID);
+		this.heroPortrait.sprite = HeroDB.GetHeroPortrait(heroID);
         this.heroLevelText.text = ""+newLevel;
 
 		if (remXP > 0) {
@@ -254,7 +254,7 @@ public class NewHeroPopup : MonoBehaviour {
 
 	public static NewHeroPopup MakeInstance() {
 		AssetManager am = AssetManager.GetInstance();
-		GameObject o = (GameObject)GameObject.Instantiate(am.newHeroPopupPrefab.gameObject);
+		GameObject o = GameObject.Instantiate(am.newHeroPopupPrefab.gameObject);
 
 		NewHeroPopup newHeroPopup = o.GetComponent<NewHeroPopup>();
 		newHeroPopup.OnCreate();

@@ -189,7 +189,7 @@ public class HeroDataPopup : MonoBehaviour
     {
         AssetManager assetManager = AssetManager.GetInstance();
 
-        GameObject root = (GameObject)Instantiate(assetManager.heroDataPopupPrefab.gameObject);
+        GameObject root = Instantiate(assetManager.heroDataPopupPrefab.gameObject);
         HeroDataPopup script = root.GetComponent<HeroDataPopup>();
 
         script.OnCreate();

@@ -193,7 +193,7 @@ public class HeroDetailsItem : MonoBehaviour
 	public static HeroDetailsItem MakeInstance()
 	{
 		AssetManager asset = AssetManager.GetInstance();
-		GameObject instanceObj = GameObject.Instantiate(asset.heroDetailsItemPrefab.gameObject) as GameObject;
+		GameObject instanceObj = GameObject.Instantiate(asset.heroDetailsItemPrefab.gameObject);
 		HeroDetailsItem instance = instanceObj.GetComponent<HeroDetailsItem>();
 		instance.OnCreate();
 		

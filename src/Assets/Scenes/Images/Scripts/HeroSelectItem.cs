@@ -115,7 +115,7 @@ public class HeroSelectItem : MonoBehaviour
 	public static HeroSelectItem MakeInstance()
 	{
 		AssetManager asset = AssetManager.GetInstance();
-		GameObject instanceObj = GameObject.Instantiate(asset.heroSelectItemPrefab.gameObject) as GameObject;
+		GameObject instanceObj = GameObject.Instantiate(asset.heroSelectItemPrefab.gameObject);
 		HeroSelectItem instance = instanceObj.GetComponent<HeroSelectItem>();
 		instance.OnCreate();
 		
