@@ -167,8 +167,8 @@ public class LootMenuItem : MonoBehaviour
 	private static LootMenuItem MakeInstance()
 	{
 		AssetManager assets = AssetManager.GetInstance();
-		GameObject newItemObj = Instantiate(assets.lootMenuItemPrefab.gameObject) as GameObject;
-		LootMenuItem newItem = (LootMenuItem)newItemObj.GetComponent<LootMenuItem>();
+		GameObject newItemObj = Instantiate(assets.lootMenuItemPrefab.gameObject);
+		LootMenuItem newItem = newItemObj.GetComponent<LootMenuItem>();
 		newItem.OnCreate();
 		newItem.gameObject.SetActive(false);
 		newItem.gameObject.transform.SetParent(assets.transform);

@@ -215,7 +215,7 @@ public class ActiveQuestMenuItem : MonoBehaviour {
 	public static ActiveQuestMenuItem MakeInstance()
 	{
 		AssetManager assetManager 			= AssetManager.GetInstance();
-		GameObject instanceGameObject 		= GameObject.Instantiate(assetManager.activeQuestMenuItemPrefab.gameObject) as GameObject;
+		GameObject instanceGameObject 		= GameObject.Instantiate(assetManager.activeQuestMenuItemPrefab.gameObject);
 
 		ActiveQuestMenuItem questMenuScript 	= instanceGameObject.GetComponent<ActiveQuestMenuItem>();
 		questMenuScript							.OnCreate();

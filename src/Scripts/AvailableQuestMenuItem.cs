@@ -153,7 +153,7 @@ public class AvailableQuestMenuItem : MonoBehaviour {
 	public static AvailableQuestMenuItem MakeInstance()
 	{
 		AssetManager assetManager 			= AssetManager.GetInstance();
-		GameObject instanceGameObject 		= GameObject.Instantiate(assetManager.availableQuestMenuItemPrefab.gameObject) as GameObject;
+		GameObject instanceGameObject 		= GameObject.Instantiate(assetManager.availableQuestMenuItemPrefab.gameObject);
 
 		AvailableQuestMenuItem questMenuScript 	= instanceGameObject.GetComponent<AvailableQuestMenuItem>();
 		questMenuScript							.OnCreate();

@@ -94,7 +94,7 @@ public class ItemDropScript : MonoBehaviour {
 
 	public static ItemDropScript MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance ();
-		GameObject prefab = (GameObject)GameObject.Instantiate (assetManager.itemDropPrefab.gameObject);
+		GameObject prefab = GameObject.Instantiate (assetManager.itemDropPrefab.gameObject);
 		ItemDropScript script = prefab.GetComponent<ItemDropScript>();
 		script.OnCreate ();
 		script.gameObject.SetActive (false);

@@ -273,7 +273,7 @@ public class QuestLootMenuItem : MonoBehaviour {
 
 	private static QuestLootMenuItem MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance ();
-		GameObject prefab = (GameObject)GameObject.Instantiate (assetManager.questLootMenuItemPrefab.gameObject);
+		GameObject prefab = GameObject.Instantiate (assetManager.questLootMenuItemPrefab.gameObject);
 		QuestLootMenuItem script = prefab.GetComponent<QuestLootMenuItem>();
 		script.OnCreate ();
 		script.gameObject.SetActive (false);
