@@ -203,9 +203,7 @@ public class HeroData
         }
 
         double level = HeroData.GetHeroLevel(heroXp);
-        double finalPower = level * baseAPMultiplier;
-
-        return finalPower;
+        return level * baseAPMultiplier;
     }
 
     public double GetPowerValue(double heroLevel)

@@ -474,7 +474,6 @@ public class ActiveQuestData
     public static ActiveQuestData Parse(string serialData)
     {
         string[] split = serialData.Split(';');
-        ActiveQuestData questData = new ActiveQuestData(int.Parse(split[0]), double.Parse(split[1]), int.Parse(split[2]), double.Parse(split[3]));
-        return questData;
+        return new ActiveQuestData(int.Parse(split[0]), double.Parse(split[1]), int.Parse(split[2]), double.Parse(split[3]));
     }
 }
