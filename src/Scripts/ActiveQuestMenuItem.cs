@@ -290,10 +290,10 @@ public class ActiveQuestMenuItem : MonoBehaviour {
 		
 		while(pool.Count > 0)
 		{
-			ActiveQuestMenuItem gunCraftItem = (ActiveQuestMenuItem) pool[0];
+			ActiveQuestMenuItem menuItem = (ActiveQuestMenuItem) pool[0];
 			pool.RemoveAt(0);
 			
-			GameObject.Destroy(gunCraftItem.gameObject);
+			GameObject.Destroy(menuItem.gameObject);
 		}
 	}
 

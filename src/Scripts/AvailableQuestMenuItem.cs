@@ -228,10 +228,10 @@ public class AvailableQuestMenuItem : MonoBehaviour {
 		
 		while(pool.Count > 0)
 		{
-			AvailableQuestMenuItem gunCraftItem = (AvailableQuestMenuItem) pool[0];
+			AvailableQuestMenuItem menuItem = (AvailableQuestMenuItem) pool[0];
 			pool.RemoveAt(0);
 			
-			GameObject.Destroy(gunCraftItem.gameObject);
+			GameObject.Destroy(menuItem.gameObject);
 		}
 	}
 }
