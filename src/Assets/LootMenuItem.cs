@@ -83,39 +83,39 @@ public class LootMenuItem : MonoBehaviour
 			default:
 				SetRarity(LootData.NAME_COLOR_COMMON, LootData.RARITY_COLOR_COMMON, LootDB.GetLootRarityName(data.lootRarity).ToUpper());	
 				break;
-			case 1:
+			case LootData.RARITY_UNCOMMON:
 				SetRarity(LootData.NAME_COLOR_UNCOMMON, LootData.RARITY_COLOR_UNCOMMON, LootDB.GetLootRarityName(data.lootRarity).ToUpper());
 				break;
-			case 2:
+			case LootData.RARITY_RARE:
 				SetRarity(LootData.NAME_COLOR_RARE, LootData.RARITY_COLOR_RARE, LootDB.GetLootRarityName(data.lootRarity).ToUpper());
 				break;
-			case 3:
+			case LootData.RARITY_SPECIAL:
 				SetRarity(LootData.NAME_COLOR_SPECIAL, LootData.RARITY_COLOR_SPECIAL, LootDB.GetLootRarityName(data.lootRarity).ToUpper());
 				break;
 			}
 
-			if (data.lootPower == 0 || data.lootPower == 3) {
+			if (data.lootPower == LootData.POWER_FOOD_FLAT || data.lootPower == LootData.POWER_FOOD_PERCENT) {
 				powerIcon.sprite = assets.iconFood;
 				powerText.color = UpgradeSurvivorMenuItem.FOOD_COLOR_NORMAL;
-				if (data.lootPower == 0) {
+				if (data.lootPower == LootData.POWER_FOOD_FLAT) {
 					powerText.text = "+" + MainThread.formatShortCurrency(data.baseBonus) + "/min each";
 				} else {
 					powerText.text = "+" + MainThread.formatTinyCurrency(data.baseBonus * 100) + "% each";
 				}
 			}
-			else if (data.lootPower == 1 || data.lootPower == 4) {
+			else if (data.lootPower == LootData.POWER_MATERIALS_FLAT || data.lootPower == LootData.POWER_MATERIALS_PERCENT) {
 				powerIcon.sprite = assets.iconMaterial;
 				powerText.color = UpgradeSurvivorMenuItem.MATERIALS_COLOR_NORMAL;
-				if (data.lootPower == 1) {
+				if (data.lootPower == LootData.POWER_MATERIALS_FLAT) {
 					powerText.text = "+" + MainThread.formatShortCurrency(data.baseBonus) + "/min each";
 				} else {
 					powerText.text = "+" + MainThread.formatTinyCurrency(data.baseBonus * 100) + "% each";
 				}
 			}
-			else if (data.lootPower == 6 || data.lootPower == 7) {
+			else if (data.lootPower == LootData.POWER_SPY_POWER_FLAT || data.lootPower == LootData.POWER_SPY_POWER_PERCENT) {
 				powerIcon.sprite = assets.iconSpy;
 				powerText.color = UpgradeSurvivorMenuItem.SP_COLOR_NORMAL;
-				if (data.lootPower == 6) {
+				if (data.lootPower == LootData.POWER_SPY_POWER_FLAT) {
 					powerText.text = "+" + MainThread.formatShortCurrency(data.baseBonus) + " each";
 				} else {
 					powerText.text = "+" + MainThread.formatTinyCurrency(data.baseBonus * 100) + "% each";
@@ -124,7 +124,7 @@ public class LootMenuItem : MonoBehaviour
 			else {
 				powerIcon.sprite = assets.iconAP;
 				powerText.color = UpgradeSurvivorMenuItem.AP_COLOR_NORMAL;
-				if (data.lootPower == 2) {
+				if (data.lootPower == LootData.POWER_ATTACK_POWER_FLAT) {
 					powerText.text = "+" + MainThread.formatShortCurrency(data.baseBonus) + " each";
 				} else {
 					powerText.text = "+" + MainThread.formatTinyCurrency(data.baseBonus * 100) + "% each";

@@ -188,26 +188,26 @@ public class LootPanel : MonoBehaviour
 
 		switch (powerType)
 		{
-		case 0:
-		case 3:
+		case LootData.POWER_FOOD_FLAT:
+		case LootData.POWER_FOOD_PERCENT:
 			powerIcon.gameObject.SetActive(true);
 			powerIcon.sprite = assets.iconFood;
 			powerText.color = UpgradeSurvivorMenuItem.FOOD_COLOR_NORMAL;
 			break;
-		case 1:
-		case 4:
+		case LootData.POWER_MATERIALS_FLAT:
+		case LootData.POWER_MATERIALS_PERCENT:
 			powerIcon.gameObject.SetActive(true);
 			powerIcon.sprite = assets.iconMaterial;
 			powerText.color = UpgradeSurvivorMenuItem.MATERIALS_COLOR_NORMAL;
 			break;
-		case 2:
-		case 5:
+		case LootData.POWER_ATTACK_POWER_FLAT:
+		case LootData.POWER_ATTACK_POWER_PERCENT:
 			powerIcon.gameObject.SetActive(true);
 			powerIcon.sprite = assets.iconAP;
 			powerText.color = UpgradeSurvivorMenuItem.AP_COLOR_NORMAL;
 			break;
-		case 6:
-		case 7:
+		case LootData.POWER_SPY_POWER_FLAT:
+		case LootData.POWER_SPY_POWER_PERCENT:
 			powerIcon.gameObject.SetActive(true);
 			powerIcon.sprite = assets.iconSpy;
 			powerText.color = UpgradeSurvivorMenuItem.SP_COLOR_NORMAL;

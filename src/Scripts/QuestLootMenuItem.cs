@@ -114,29 +114,29 @@ public class QuestLootMenuItem : MonoBehaviour {
 			SetRarity(data.name, data.lootRarity, "<color=#" + SurvivorData.GetClassHexColor(data.classID)+">"+SurvivorData.GetClassName(data.classID)+" Tool</color>");
 
 			powerIcon.gameObject.SetActive(true);
-			if (data.lootPower == 0 || data.lootPower == 3) {
+			if (data.lootPower == LootData.POWER_FOOD_FLAT || data.lootPower == LootData.POWER_FOOD_PERCENT) {
 				powerIcon.sprite = assetManager.iconFood;
 				powerText.color = UpgradeSurvivorMenuItem.FOOD_COLOR_NORMAL;
 
-				if (data.lootPower == 0) {
+				if (data.lootPower == LootData.POWER_FOOD_FLAT) {
 					powerText.text = "+" + MainThread.formatShortCurrency(data.baseBonus) + "/min each";
 				} else {
 					powerText.text = "+" + MainThread.formatTinyCurrency((data.baseBonus*100)) + "% each";
 				}
-			} else if (data.lootPower == 1 || data.lootPower == 4) {
+			} else if (data.lootPower == LootData.POWER_MATERIALS_FLAT || data.lootPower == LootData.POWER_MATERIALS_PERCENT) {
 				powerIcon.sprite = assetManager.iconMaterial;
 				powerText.color = UpgradeSurvivorMenuItem.MATERIALS_COLOR_NORMAL;
 
-				if (data.lootPower == 1) {
+				if (data.lootPower == LootData.POWER_MATERIALS_FLAT) {
 					powerText.text = "+" + MainThread.formatShortCurrency(data.baseBonus) + "/min each";
 				} else {
 					powerText.text = "+" + MainThread.formatTinyCurrency((data.baseBonus*100)) + "% each";
 				}
-			} else if (data.lootPower == 6 || data.lootPower == 7) {
+			} else if (data.lootPower == LootData.POWER_SPY_POWER_FLAT || data.lootPower == LootData.POWER_SPY_POWER_PERCENT) {
 				powerIcon.sprite = assetManager.iconSpy;
 				powerText.color = UpgradeSurvivorMenuItem.SP_COLOR_NORMAL;
 
-				if (data.lootPower == 6) {
+				if (data.lootPower == LootData.POWER_SPY_POWER_FLAT) {
 					powerText.text = "+" + MainThread.formatShortCurrency(data.baseBonus) + " each";
 				} else {
 					powerText.text = "+" + MainThread.formatTinyCurrency((data.baseBonus*100)) + "% each";
@@ -145,7 +145,7 @@ public class QuestLootMenuItem : MonoBehaviour {
 				powerIcon.sprite = assetManager.iconAP;
 				powerText.color = UpgradeSurvivorMenuItem.AP_COLOR_NORMAL;
 
-				if (data.lootPower == 2) {
+				if (data.lootPower == LootData.POWER_ATTACK_POWER_FLAT) {
 					powerText.text = "+" + MainThread.formatShortCurrency(data.baseBonus) + " each";
 				} else {
 					powerText.text = "+" + MainThread.formatTinyCurrency((data.baseBonus*100)) + "% each";
