@@ -423,10 +423,10 @@ public class HeroDB {
 		
 		switch(rarity) {
 			
-		case 2: return "Uncommon";
-		case 3: return "Rare";
-		case 4: return "Legendary";
-		case 0: return "Resource";
+		case HeroData.RARITY_UNCOMMON: return "Uncommon";
+		case HeroData.RARITY_RARE: return "Rare";
+		case HeroData.RARITY_LEGENDARY: return "Legendary";
+		case HeroData.RARITY_RESOURCE: return "Resource";
 		default: return "Common";
 		}
 	}
@@ -619,11 +619,11 @@ public class HeroDB {
 		AssetManager man = AssetManager.GetInstance();
 		
 		switch(rarity){
-		case 0: return man.heroFrameCommon;
-		case 1: return man.heroFrameCommon;
-		case 2: return man.heroFrameUncommon;
-		case 3: return man.heroFrameRare;
-		case 4: return man.heroFrameLegendary;
+		case HeroData.RARITY_RESOURCE: return man.heroFrameCommon;
+		case HeroData.RARITY_COMMON: return man.heroFrameCommon;
+		case HeroData.RARITY_UNCOMMON: return man.heroFrameUncommon;
+		case HeroData.RARITY_RARE: return man.heroFrameRare;
+		case HeroData.RARITY_LEGENDARY: return man.heroFrameLegendary;
 		default: return man.heroFrameCommon;
 		}
 		
@@ -634,10 +634,10 @@ public class HeroDB {
 		AssetManager man = AssetManager.GetInstance();
 		
 		switch(rarity){
-		case 1: return man.heroFrameCircleCommon;
-		case 2: return man.heroFrameCircleUncommon;
-		case 3: return man.heroFrameCircleRare;
-		case 4: return man.heroFrameCircleLegendary;
+		case HeroData.RARITY_COMMON: return man.heroFrameCircleCommon;
+		case HeroData.RARITY_UNCOMMON: return man.heroFrameCircleUncommon;
+		case HeroData.RARITY_RARE: return man.heroFrameCircleRare;
+		case HeroData.RARITY_LEGENDARY: return man.heroFrameCircleLegendary;
 		default: return man.heroFrameCircleCommon;
 		}
 		

@@ -110,17 +110,17 @@ public class HeroDataPopup : MonoBehaviour
 
         switch (heroData.rarity)
         {
-            case 0:
-            case 1:
+            case HeroData.RARITY_RESOURCE:
+            case HeroData.RARITY_COMMON:
                 rarityText.color = SurvivorData.RARITY_COLOR_COMMON;
                 break;
-            case 2:
+            case HeroData.RARITY_UNCOMMON:
                 rarityText.color = SurvivorData.RARITY_COLOR_UNCOMMON;
                 break;
-            case 3:
+            case HeroData.RARITY_RARE:
                 rarityText.color = SurvivorData.RARITY_COLOR_RARE;
                 break;
-            case 4:
+            case HeroData.RARITY_LEGENDARY:
                 rarityText.color = SurvivorData.RARITY_COLOR_HEROIC;
                 break;
         }
