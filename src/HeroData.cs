@@ -192,7 +192,7 @@ public class HeroData
             return 0;
         }
 
-        return System.Math.Min(12, System.Math.Floor(System.Math.Log(heroXp, 2)) + 1);
+        return System.Math.Min(MAX_LEVEL, System.Math.Floor(System.Math.Log(heroXp, 2)) + 1);
     }
 
     public double GetAttackPower(double heroXp)

@@ -95,7 +95,7 @@ public class HeroDataPopup : MonoBehaviour
         double remainingXp = System.Math.Max(0, nextLevelXp - xp);
         float fillPercentage = (float)System.Math.Min(1, (xp - currentLevelXp) / (nextLevelXp - currentLevelXp));
 
-        if (level >= 12)
+        if (level >= HeroData.MAX_LEVEL)
         {
             xpText.text = "" + xp + " Found";
         }

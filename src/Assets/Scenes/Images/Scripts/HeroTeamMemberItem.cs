@@ -51,7 +51,7 @@ public class HeroTeamMemberItem : MonoBehaviour
 		double xp = System.Math.Max(0, end_xp - hero_xp);
 		float fillValue = (float)System.Math.Min(1, (hero_xp - start_xp) / (end_xp - start_xp));
 		
-		if (level >= 12) {
+		if (level >= HeroData.MAX_LEVEL) {
 			xpText.text = "" + hero_xp + " Found";
 		} else {
 			xpText.text = "" + (hero_xp - start_xp) + "/" + (end_xp - start_xp);
