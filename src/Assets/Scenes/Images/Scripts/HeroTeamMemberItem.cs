@@ -66,8 +66,8 @@ public class HeroTeamMemberItem : MonoBehaviour
 		}
 
 		TeamData teamData = mainThread.GetTeamData();
-		if (teamData.HasPower(6)) {
-			attackPower *= (1 + teamData.GetPowerValue(6));
+		if (teamData.HasPower(HeroData.POWER_PLUS_TEAM_AP_PERCENT)) {
+			attackPower *= (1 + teamData.GetPowerValue(HeroData.POWER_PLUS_TEAM_AP_PERCENT));
 			apText.color = Color.green;
 		}
 
