@@ -3637,7 +3637,7 @@ public class MainThread : MonoBehaviour {
             return;
         }
         double prog = double.Parse(res["p"].Value);
-        bMiniEventComplete = prog >= 5000;
+        bMiniEventComplete = prog >= MiniEventSceneScript.MAX_REWARD_POINTS;
         double meds = double.Parse(res["ds"].Value);
         double med = double.Parse(res["d"].Value);
         double localNow = MathLibrary.GetNowInSeconds();
