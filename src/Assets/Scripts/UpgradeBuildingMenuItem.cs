@@ -196,10 +196,10 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 	}
 
 	public void PurchaseUpgrade() {
-		int characterID = (tile.GetBuildingIDReplace() != 0) ? tile.GetBuildingIDReplace() : tile.GetBuildingID();
+		int buildingID = (tile.GetBuildingIDReplace() != 0) ? tile.GetBuildingIDReplace() : tile.GetBuildingID();
 		AssetManager assetManager = AssetManager.GetInstance ();
 		RoomScript currentRoom = mainThread.GetCurrentRoom();
-		BuildingData buildingData = BuildingDB.GetInstance().GetBuildingData(characterID);
+		BuildingData buildingData = BuildingDB.GetInstance().GetBuildingData(buildingID);
 		int buildingLevel = (tile.GetBuildingIDReplace() != 0) ? 1 : tile.GetBuildingLevel();
 
 		// already under construction?

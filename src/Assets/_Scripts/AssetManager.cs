@@ -496,8 +496,8 @@ public class AssetManager : MonoBehaviour
 
     public Tile MakeTileInstance()
     {
-        GameObject prefab = Instantiate(tilePrefab.gameObject) as GameObject;
-        Tile script = prefab.GetComponent<Tile>();
+        GameObject go = Instantiate(tilePrefab.gameObject) as GameObject;
+        Tile script = go.GetComponent<Tile>();
         return script;
     }
 }

@@ -152,14 +152,14 @@ public class BasicConfirmPopupScript : MonoBehaviour {
 		}
 
 		while(actives.Count > 0) {
-			BasicConfirmPopupScript _trophyMenuItem = (BasicConfirmPopupScript)actives[0];
+			BasicConfirmPopupScript _script = (BasicConfirmPopupScript)actives[0];
 			actives.RemoveAt(0);
 
-			if(_trophyMenuItem == null || _trophyMenuItem.gameObject == null) {
+			if(_script == null || _script.gameObject == null) {
 				continue;
 			}
 
-			_trophyMenuItem.HideUI();
+			_script.HideUI();
 		}
 	}
 
@@ -169,10 +169,10 @@ public class BasicConfirmPopupScript : MonoBehaviour {
 		}
 
 		while(pool.Count > 0) {
-			BasicConfirmPopupScript _trophyMenuItem = (BasicConfirmPopupScript)pool[0];
+			BasicConfirmPopupScript _script = (BasicConfirmPopupScript)pool[0];
 			pool.RemoveAt(0);
 
-			Destroy(_trophyMenuItem.gameObject);
+			Destroy(_script.gameObject);
 		}
 	}
 }

@@ -171,14 +171,14 @@ public class BasicPopupScript : MonoBehaviour {
 		}
 
 		while(actives.Count > 0) {
-			BasicPopupScript _trophyMenuItem = (BasicPopupScript)actives[0];
+			BasicPopupScript _script = (BasicPopupScript)actives[0];
 			actives.RemoveAt(0);
 
-			if(_trophyMenuItem == null || _trophyMenuItem.gameObject == null) {
+			if(_script == null || _script.gameObject == null) {
 				continue;
 			}
 
-			_trophyMenuItem.HideUI();
+			_script.HideUI();
 		}
 	}
 
@@ -188,10 +188,10 @@ public class BasicPopupScript : MonoBehaviour {
 		}
 
 		while(pool.Count > 0) {
-			BasicPopupScript _trophyMenuItem = (BasicPopupScript)pool[0];
+			BasicPopupScript _script = (BasicPopupScript)pool[0];
 			pool.RemoveAt(0);
 
-			Destroy(_trophyMenuItem.gameObject);
+			Destroy(_script.gameObject);
 		}
 	}
 }

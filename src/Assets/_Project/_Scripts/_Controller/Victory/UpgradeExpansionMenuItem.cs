@@ -35,9 +35,9 @@ public class UpgradeExpansionMenuItem : MonoBehaviour {
 		int currentRoomID = mainThread.GetCurrentRoomID ();
 		RoomData roomData = mainThread.GetRoomData (currentRoomID);
 		double cost = roomData.GetUpgradeExpansionCost ();
-		double currentGold = mainThread.GetMaterials ();
+		double currentMaterials = mainThread.GetMaterials ();
 
-		bool enoughResources = currentGold >= cost && !roomData.HasUnfinishedBuilding();
+		bool enoughResources = currentMaterials >= cost && !roomData.HasUnfinishedBuilding();
 		upgradeButton.sprite = enoughResources ? upgradeButtonOn : upgradeButtonOff;
 
 		noticeBadge.SetActive (enoughResources);
@@ -59,8 +59,8 @@ public class UpgradeExpansionMenuItem : MonoBehaviour {
 		int currentRoomID = mainThread.GetCurrentRoomID ();
 		RoomData roomData = mainThread.GetRoomData (currentRoomID);
 		double cost = roomData.GetUpgradeExpansionCost ();
-		double currentGold = mainThread.GetMaterials ();
-		bool enoughResources = currentGold >= cost && !roomData.HasUnfinishedBuilding();
+		double currentMaterials = mainThread.GetMaterials ();
+		bool enoughResources = currentMaterials >= cost && !roomData.HasUnfinishedBuilding();
 		
 		if(enoughResources) {
 			AssetManager.PlayAchievementSFX();
