@@ -62,7 +62,7 @@ public class NewSurvivorPopup : BasicPopupScript {
 
 	public static new NewSurvivorPopup MakeInstance() {
 		AssetManager am = AssetManager.GetInstance();
-		GameObject o = (GameObject)GameObject.Instantiate(am.newSurvivorPopupPrefab.gameObject);
+		GameObject o = GameObject.Instantiate(am.newSurvivorPopupPrefab.gameObject);
 
 		NewSurvivorPopup newSurvivorPopup = o.GetComponent<NewSurvivorPopup>();
 		newSurvivorPopup.OnCreate();

@@ -191,7 +191,7 @@ public class ConstructPopup : MonoBehaviour {
 
 	public static ConstructPopup MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject go = (GameObject)Instantiate(assetManager.constructPopupPrefab.gameObject);
+		GameObject go = Instantiate(assetManager.constructPopupPrefab.gameObject);
 		ConstructPopup instance = go.GetComponent<ConstructPopup>();
 		instance.OnCreate();
 		instance.gameObject.SetActive(false);

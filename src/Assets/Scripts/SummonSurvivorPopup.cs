@@ -124,7 +124,7 @@ public class SummonSurvivorPopup : MonoBehaviour {
 
 	public static SummonSurvivorPopup MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject go = (GameObject)Instantiate(assetManager.summonSurvivorPopupPrefab.gameObject);
+		GameObject go = Instantiate(assetManager.summonSurvivorPopupPrefab.gameObject);
 		SummonSurvivorPopup instance = go.GetComponent<SummonSurvivorPopup>();
 		instance.OnCreate();
 		instance.gameObject.SetActive(false);

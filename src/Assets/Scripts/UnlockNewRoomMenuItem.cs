@@ -115,7 +115,7 @@ public class UnlockNewRoomMenuItem : MonoBehaviour {
 	
 	public static UnlockNewRoomMenuItem MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject go = (GameObject)Instantiate(assetManager.unlockNewRoomMenuItemPrefab.gameObject);
+		GameObject go = Instantiate(assetManager.unlockNewRoomMenuItemPrefab.gameObject);
 		UnlockNewRoomMenuItem instance = go.GetComponent<UnlockNewRoomMenuItem>();
 		instance.OnCreate();
 		instance.gameObject.SetActive(false);

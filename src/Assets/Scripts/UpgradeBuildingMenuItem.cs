@@ -307,7 +307,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 	
 	public static UpgradeBuildingMenuItem MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject go = (GameObject)Instantiate(assetManager.upgradeBuildingMenuItemPrefab.gameObject);
+		GameObject go = Instantiate(assetManager.upgradeBuildingMenuItemPrefab.gameObject);
 		UpgradeBuildingMenuItem instance = go.GetComponent<UpgradeBuildingMenuItem>();
 		instance.OnCreate();
 		instance.gameObject.SetActive(false);

@@ -496,7 +496,7 @@ public class AssetManager : MonoBehaviour
 
     public Tile MakeTileInstance()
     {
-        GameObject go = Instantiate(tilePrefab.gameObject) as GameObject;
+        GameObject go = Instantiate(tilePrefab.gameObject);
         Tile script = go.GetComponent<Tile>();
         return script;
     }

@@ -128,7 +128,7 @@ public class ConstructMenuItem : MonoBehaviour
     public static ConstructMenuItem MakeInstance()
     {
         AssetManager assetManager = AssetManager.GetInstance();
-        GameObject itemObj = Instantiate(assetManager.constructMenuItemPrefab.gameObject) as GameObject;
+        GameObject itemObj = Instantiate(assetManager.constructMenuItemPrefab.gameObject);
         ConstructMenuItem script = itemObj.GetComponent<ConstructMenuItem>();
 
         script.OnCreate();

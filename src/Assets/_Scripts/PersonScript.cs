@@ -238,7 +238,7 @@ public class PersonScript : MonoBehaviour {
 	
 	private static PersonScript MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject personObj = (GameObject)Instantiate(assetManager.personPrefab.gameObject);
+		GameObject personObj = Instantiate(assetManager.personPrefab.gameObject);
 		PersonScript personScript = personObj.GetComponent<PersonScript>();
 		personScript.OnCreate();
 		personScript.gameObject.SetActive(false);

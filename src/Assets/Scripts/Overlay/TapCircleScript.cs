@@ -55,7 +55,7 @@ public class TapCircleScript : MonoBehaviour
     public static TapCircleScript MakeInstance() {
         AssetManager assetManager = AssetManager.GetInstance();
 
-        GameObject go = (GameObject) Instantiate(assetManager.tapCirclePrefab.gameObject);
+        GameObject go = Instantiate(assetManager.tapCirclePrefab.gameObject);
         TapCircleScript script = go.GetComponent<TapCircleScript>();
         script.OnCreate();
         script.gameObject.SetActive(false);

@@ -73,7 +73,7 @@ public class TextDropScript : MonoBehaviour
     {
         AssetManager assetManager = AssetManager.GetInstance();
 
-        GameObject go = (GameObject) Instantiate(assetManager.textDropPrefab.gameObject);
+        GameObject go = Instantiate(assetManager.textDropPrefab.gameObject);
         TextDropScript script = go.GetComponent<TextDropScript>();
         script.OnCreate();
         script.gameObject.SetActive(false);

@@ -186,7 +186,7 @@ public class SurvivorDataPopup : MonoBehaviour
     public static SurvivorDataPopup MakeInstance() {
         AssetManager assetManager = AssetManager.GetInstance();
 
-        GameObject go = (GameObject) Instantiate(assetManager.survivorDataPopupPrefab.gameObject);
+        GameObject go = Instantiate(assetManager.survivorDataPopupPrefab.gameObject);
         SurvivorDataPopup script = go.GetComponent<SurvivorDataPopup>();
         script.OnCreate();
         script.gameObject.SetActive(false);

@@ -112,7 +112,7 @@ public class BasicConfirmPopupScript : MonoBehaviour {
 	public static BasicConfirmPopupScript MakeInstance() {
 		AssetManager _assetManager = AssetManager.GetInstance();
 
-		GameObject _go = MonoBehaviour.Instantiate(_assetManager.basicConfirmPopupPrefab.gameObject) as GameObject;
+		GameObject _go = MonoBehaviour.Instantiate(_assetManager.basicConfirmPopupPrefab.gameObject);
 		BasicConfirmPopupScript _script = _go.GetComponent<BasicConfirmPopupScript>();
 		_script.OnCreate();
 		_script.gameObject.SetActive(false);

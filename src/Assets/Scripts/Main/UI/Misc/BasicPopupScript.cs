@@ -131,7 +131,7 @@ public class BasicPopupScript : MonoBehaviour {
 	public static BasicPopupScript MakeInstance() {
 		AssetManager _assetManager = AssetManager.GetInstance();
 
-		GameObject _go = MonoBehaviour.Instantiate(_assetManager.basicPopupPrefab.gameObject) as GameObject;
+		GameObject _go = MonoBehaviour.Instantiate(_assetManager.basicPopupPrefab.gameObject);
 		BasicPopupScript _script = _go.GetComponent<BasicPopupScript>();
 		_script.OnCreate();
 		_script.gameObject.SetActive(false);

@@ -67,7 +67,7 @@ public class SummonSurvivorMenuItem : MonoBehaviour {
 
 	public static SummonSurvivorMenuItem MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject instance = (GameObject)GameObject.Instantiate(assetManager.summonSurvivorMenuItemPrefab.gameObject);
+		GameObject instance = GameObject.Instantiate(assetManager.summonSurvivorMenuItemPrefab.gameObject);
 		SummonSurvivorMenuItem item = instance.GetComponent<SummonSurvivorMenuItem>();
 		item.OnCreate ();
 		item.gameObject.SetActive(false);

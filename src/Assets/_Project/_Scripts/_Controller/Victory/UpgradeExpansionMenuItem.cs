@@ -89,7 +89,7 @@ public class UpgradeExpansionMenuItem : MonoBehaviour {
 	
 	public static UpgradeExpansionMenuItem MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject instance = (GameObject)GameObject.Instantiate(assetManager.upgradeExpansionMenuItemPrefab.gameObject);
+		GameObject instance = GameObject.Instantiate(assetManager.upgradeExpansionMenuItemPrefab.gameObject);
 		UpgradeExpansionMenuItem item = instance.GetComponent<UpgradeExpansionMenuItem>();
 		item.OnCreate ();
 		item.gameObject.SetActive(false);

@@ -75,7 +75,7 @@ public class UpgradePopulationMenuItem : MonoBehaviour {
 
 	public static UpgradePopulationMenuItem MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance();
-		GameObject instance = (GameObject)GameObject.Instantiate(assetManager.upgradePopulationMenuItemPrefab.gameObject);
+		GameObject instance = GameObject.Instantiate(assetManager.upgradePopulationMenuItemPrefab.gameObject);
 		UpgradePopulationMenuItem item = instance.GetComponent<UpgradePopulationMenuItem>();
 		item.OnCreate ();
 		item.gameObject.SetActive(false);
