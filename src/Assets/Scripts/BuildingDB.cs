@@ -164,22 +164,22 @@ public class BuildingDB
 
         switch (wallID)
         {
-            case 6:
+            case Tile.WALL_ID_W:
                 return assetManager.wallW;
 
-            case 5:
+            case Tile.WALL_ID_NW:
                 return assetManager.wallNW;
 
-            case 4:
+            case Tile.WALL_ID_N:
                 return assetManager.wallN;
 
-            case 3:
+            case Tile.WALL_ID_E:
                 return assetManager.wallE;
 
-            case 2:
+            case Tile.WALL_ID_SE:
                 return assetManager.wallSE;
 
-            case 1:
+            case Tile.WALL_ID_S:
                 return assetManager.wallS;
 
             default:

@@ -303,7 +303,7 @@ public class RoomData {
                 Tile tile = mapData.GetTile(x, y);
                 if(tile == null) continue;
                 tile.OnCreate();
-                tile.SetState(0);
+                tile.SetState(Tile.STATE_UNKNOWN);
                 tiles.Add(tile.cellID, tile);
             }
         }

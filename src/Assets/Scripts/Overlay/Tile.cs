@@ -213,11 +213,11 @@ public class Tile : MonoBehaviour
             person1.gameObject.SetActive(true);
             
             if (this.state != Tile.STATE_CLAIMED) {
-                person1.SetAiPattern(5);
+                person1.SetAiPattern(PersonScript.AI_PATTERN_ZOMBIE_WANDER);
             } else if (building.gameObject.activeSelf) {
-                person1.SetAiPattern(3);
+                person1.SetAiPattern(PersonScript.AI_PATTERN_WANDER_1);
             } else {
-                person1.SetAiPattern(4);
+                person1.SetAiPattern(PersonScript.AI_PATTERN_WANDER_2);
             }
         }
         if (person2 == null && MathLibrary.Randomize(0, 100) > 50) {
@@ -226,11 +226,11 @@ public class Tile : MonoBehaviour
             person2.gameObject.SetActive(true);
 
             if (this.state != Tile.STATE_CLAIMED) {
-                person2.SetAiPattern(5);
+                person2.SetAiPattern(PersonScript.AI_PATTERN_ZOMBIE_WANDER);
             } else if (building.gameObject.activeSelf) {
-                person2.SetAiPattern(0);
+                person2.SetAiPattern(PersonScript.AI_PATTERN_IDLE_1);
             } else {
-                person2.SetAiPattern(1);
+                person2.SetAiPattern(PersonScript.AI_PATTERN_IDLE_2);
             }
         }
         if (person3 == null && MathLibrary.Randomize(0, 100) > 70) {
@@ -239,11 +239,11 @@ public class Tile : MonoBehaviour
             person3.gameObject.SetActive(true);
 
             if (this.state != Tile.STATE_CLAIMED) {
-                person3.SetAiPattern(5);
+                person3.SetAiPattern(PersonScript.AI_PATTERN_ZOMBIE_WANDER);
             } else if (building.gameObject.activeSelf) {
-                person3.SetAiPattern(3);
+                person3.SetAiPattern(PersonScript.AI_PATTERN_WANDER_1);
             } else {
-                person3.SetAiPattern(4);
+                person3.SetAiPattern(PersonScript.AI_PATTERN_WANDER_2);
             }
         }
     }
