@@ -162,7 +162,7 @@ public class RoomData {
         {
             string survivor = survivorIDs[i];
             SurvivorData data = threadInstance.GetSurvivorData(survivor);
-            if(data.classID == 0)
+            if(data.classID == Utilities.CLASS_LEADER)
             {
                 TotalFoodPerTap += threadInstance.GetLeaderFoodPerTap(survivor);
             }
@@ -182,7 +182,7 @@ public class RoomData {
     }
 
     public double GetModifiedAttackPower(SurvivorData data, int survivorLevel) {
-        if(data.classID == 3)
+        if(data.classID == Utilities.CLASS_GUARDIAN)
         {
             return data.GetAttackPower(survivorLevel, roomID) * (guardianAPBonusPercent + (apBonusPercent - 1));
         }
@@ -190,7 +190,7 @@ public class RoomData {
     }
 
     public double GetModifiedSpyPower(SurvivorData data, int survivorLevel) {
-        if(data.classID == 4)
+        if(data.classID == Utilities.CLASS_SCAVENGER)
         {
             return data.GetSpyPower(survivorLevel, roomID) * (scavengerSPBonusPercent + (spBonusPercent - 1));
         }
@@ -202,7 +202,7 @@ public class RoomData {
     }
 
     public double GetModifiedFoodPerMinute(SurvivorData data, int survivorLevel) {
-        if(data.classID == 1)
+        if(data.classID == Utilities.CLASS_HARVESTER)
         {
             return data.GetFoodPerMinute(survivorLevel, roomID) * (harvesterFoodBonusPercent + (allSurvivorFoodBonusPercent - 1));
         }
@@ -210,7 +210,7 @@ public class RoomData {
     }
 
     public double GetModifiedMaterialsPerMinute(SurvivorData data, int survivorLevel) {
-        if(data.classID == 2)
+        if(data.classID == Utilities.CLASS_BUILDER)
         {
             return data.GetMaterialsPerMinute(survivorLevel, roomID) * (builderMaterialBonusPercent + (allSurvivorMaterialBonusPercent - 1));
         }

@@ -75,7 +75,7 @@ public class SurvivorData
         if (bNotify && count > perksUnlocked && mainThread.IsPerksUnlockedNotificationsEnabled())
         {
             NotificationData data = new NotificationData(3, "PERK UNLOCKED!", GetClassIcon(), null, GetName().ToUpper(),
-                "Lv." + GetPerkReqs()[count - 1] + ": +" + (GetPerkBonuses()[count - 1] * 100) + (classID == 0 ? "% Food per tap." : "% Food/Materials per min."));
+                "Lv." + GetPerkReqs()[count - 1] + ": +" + (GetPerkBonuses()[count - 1] * 100) + (classID == Utilities.CLASS_LEADER ? "% Food per tap." : "% Food/Materials per min."));
             data.survivorData = this;
             mainThread.AddNotification(data);
         }
@@ -115,40 +115,40 @@ public class SurvivorData
 
     private int[] GetPerkReqs()
     {
-        return classID == 0 ? perkReqsLeader : perkReqsSurvivor;
+        return classID == Utilities.CLASS_LEADER ? perkReqsLeader : perkReqsSurvivor;
     }
 
     private double[] GetPerkBonuses()
     {
-        return classID == 0 ? perkBonusesLeader : perkBonusesSurvivor;
+        return classID == Utilities.CLASS_LEADER ? perkBonusesLeader : perkBonusesSurvivor;
     }
 
     public double GetFoodPerTap(int level, int roomID)
     {
-        if (classID != 0) return 0;
+        if (classID != Utilities.CLASS_LEADER) return 0;
         return GetBaseValue(FOOD, level, roomID) * (1 + Tech(1) + Tech(3) + Tech(6) + Tech(13));
     }
 
     public double GetFoodPerMinute(int level, int roomID)
     {
-        if (classID == 0) return 0;
+        if (classID == Utilities.CLASS_LEADER) return 0;
         double bonus = Tech(TechData.GetClassTechID(3, classID)) + Tech(1006);
-        if (classID == 1) bonus += Tech(1001) + Tech(1011);
+        if (classID == Utilities.CLASS_HARVESTER) bonus += Tech(1001) + Tech(1011);
         return GetBaseValue(FOOD, level, roomID) * (1 + bonus);
     }
 
     public double GetMaterialsPerMinute(int level, int roomID)
     {
-        double bonus = Tech(4) + (classID == 0 ? 0 : Tech(TechData.GetClassTechID(4, classID))) + Tech(2006);
-        if (classID == 2) bonus += Tech(2001) + Tech(2009);
-        if (classID == 4) bonus += Tech(4007);
+        double bonus = Tech(4) + (classID == Utilities.CLASS_LEADER ? 0 : Tech(TechData.GetClassTechID(4, classID))) + Tech(2006);
+        if (classID == Utilities.CLASS_BUILDER) bonus += Tech(2001) + Tech(2009);
+        if (classID == Utilities.CLASS_SCAVENGER) bonus += Tech(4007);
         return GetBaseValue(MATERIALS, level, roomID) * (1 + bonus);
     }
 
     public double GetAttackPower(int level, int roomID)
     {
         double bonus = Tech(TechData.GetClassTechID(8, classID)) + Tech(3006);
-        if (classID == 3) bonus += Tech(3001) + Tech(3009) + Tech(3013);
+        if (classID == Utilities.CLASS_GUARDIAN) bonus += Tech(3001) + Tech(3009) + Tech(3013);
         return GetBaseValue(ATTACK_POWER, level, roomID) * (1 + bonus);
     }
 
@@ -160,7 +160,7 @@ public class SurvivorData
     // food cost of count levels starting at level
     public double GetCost(int level, int roomID, int count)
     {
-        int i = classID == 0 ? 0 : 1;
+        int i = classID == Utilities.CLASS_LEADER ? 0 : 1;
         double cost = 0;
         for (int n = 0; n < count; n++)
         {
@@ -276,10 +276,10 @@ public class SurvivorData
         AssetManager a = AssetManager.GetInstance();
         switch (classID)
         {
-            case 1: return a.iconHarvester;
-            case 2: return a.iconBuilder;
-            case 3: return a.iconGuardian;
-            case 4: return a.iconScavenger;
+            case Utilities.CLASS_HARVESTER: return a.iconHarvester;
+            case Utilities.CLASS_BUILDER: return a.iconBuilder;
+            case Utilities.CLASS_GUARDIAN: return a.iconGuardian;
+            case Utilities.CLASS_SCAVENGER: return a.iconScavenger;
             default: return a.iconLeader;
         }
     }
@@ -288,10 +288,10 @@ public class SurvivorData
     {
         switch (classID)
         {
-            case 1: return "Harvester";
-            case 2: return "Builder";
-            case 3: return "Guardian";
-            case 4: return "Scavenger";
+            case Utilities.CLASS_HARVESTER: return "Harvester";
+            case Utilities.CLASS_BUILDER: return "Builder";
+            case Utilities.CLASS_GUARDIAN: return "Guardian";
+            case Utilities.CLASS_SCAVENGER: return "Scavenger";
             default: return "Leader";
         }
     }
@@ -300,10 +300,10 @@ public class SurvivorData
     {
         switch (classID)
         {
-            case 1: return CLASS_HEX_COLOR_HARVESTER;
-            case 2: return CLASS_HEX_COLOR_BUILDER;
-            case 3: return CLASS_HEX_COLOR_GUARDIAN;
-            case 4: return CLASS_HEX_COLOR_SCAVENGER;
+            case Utilities.CLASS_HARVESTER: return CLASS_HEX_COLOR_HARVESTER;
+            case Utilities.CLASS_BUILDER: return CLASS_HEX_COLOR_BUILDER;
+            case Utilities.CLASS_GUARDIAN: return CLASS_HEX_COLOR_GUARDIAN;
+            case Utilities.CLASS_SCAVENGER: return CLASS_HEX_COLOR_SCAVENGER;
             default: return CLASS_HEX_COLOR_LEADER;
         }
     }

@@ -51,7 +51,7 @@ public class SurvivorDataPopup : MonoBehaviour
         portraitFace.sprite = survivorData.GetFaceSprite();
 
         string strBreakdown = "Perk Bonuses:\n\n";
-        if (survivorData.classID == 0) {
+        if (survivorData.classID == Utilities.CLASS_LEADER) {
             survivorNameText.color = SurvivorData.NAME_COLOR_LEADER;
             exileButton.gameObject.SetActive(false);
             materialIcon.gameObject.SetActive(false);
@@ -74,7 +74,7 @@ public class SurvivorDataPopup : MonoBehaviour
             foodText.text = "+" + MainThread.formatTinyCurrency(mainThread.GetSurvivorFoodPerMinute(survivorID)) + "/min";
             materialText.text = "+" + MainThread.formatTinyCurrency(mainThread.GetSurvivorMaterialPerMinute(survivorID)) + "/min";
 
-            if (survivorData.classID == 4) {
+            if (survivorData.classID == Utilities.CLASS_SCAVENGER) {
                 spyPowerIcon.gameObject.SetActive(true);
                 spyPowerText.text = "" + MainThread.formatTinyCurrency(mainThread.GetSurvivorSpyPower(survivorID));
             } else {
