@@ -74,7 +74,7 @@ public class SummonSurvivorPopup : MonoBehaviour {
 		mainThread.SaveData ();
 
 		if (mainThread.IsNewSurvivorNotificationsEnabled ()) {
-			NotificationData data = new NotificationData (4, "NEW SURVIVOR!", survivorData.GetClassIcon (), null, survivorData.GetName (), "");
+			NotificationData data = new NotificationData (NotificationData.TYPE_NEW_UNIT_UNLOCKED, "NEW SURVIVOR!", survivorData.GetClassIcon (), null, survivorData.GetName (), "");
 			data.survivorData = survivorData;
 			mainThread.AddNotification (data);
 		}

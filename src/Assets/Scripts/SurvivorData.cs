@@ -74,7 +74,7 @@ public class SurvivorData
         MainThread mainThread = MainThread.GetInstance();
         if (bNotify && count > perksUnlocked && mainThread.IsPerksUnlockedNotificationsEnabled())
         {
-            NotificationData data = new NotificationData(3, "PERK UNLOCKED!", GetClassIcon(), null, GetName().ToUpper(),
+            NotificationData data = new NotificationData(NotificationData.TYPE_PERK, "PERK UNLOCKED!", GetClassIcon(), null, GetName().ToUpper(),
                 "Lv." + GetPerkReqs()[count - 1] + ": +" + (GetPerkBonuses()[count - 1] * 100) + (classID == Utilities.CLASS_LEADER ? "% Food per tap." : "% Food/Materials per min."));
             data.survivorData = this;
             mainThread.AddNotification(data);

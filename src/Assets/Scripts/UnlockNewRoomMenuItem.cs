@@ -98,7 +98,7 @@ public class UnlockNewRoomMenuItem : MonoBehaviour {
 		mainThread.SaveCurrentRoomData();
 
 		// go to new room
-		mainThread.GoToRoom (nextRoomID, new NotificationData(2, "NEW CAMP UNLOCKED!!", assetManager.iconMaterial, assetManager.newRoomPhoto, "YOU FOUND A NEW CAMP!", "Always remember, faraway camps cost a lot more to upgrade, but generate more resources."));
+		mainThread.GoToRoom (nextRoomID, new NotificationData(NotificationData.TYPE_REWARD, "NEW CAMP UNLOCKED!!", assetManager.iconMaterial, assetManager.newRoomPhoto, "YOU FOUND A NEW CAMP!", "Always remember, faraway camps cost a lot more to upgrade, but generate more resources."));
 	}
 
 	public static UnlockNewRoomMenuItem GetInstance() {

@@ -190,7 +190,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 				reward = 100;
 			}
 			mainThread.AddItem(10004, reward);
-			NotificationData notificationData = new NotificationData (2, "GOT GOLD HAMMERS", AssetManager.GetInstance().iconMiniEventItem4, AssetManager.GetInstance().eventItemGoldHammerPhoto, "FOUND " + reward + " GOLD HAMMERS", "Exchange these for rewards points to claim your rewards!");
+			NotificationData notificationData = new NotificationData (NotificationData.TYPE_REWARD, "GOT GOLD HAMMERS", AssetManager.GetInstance().iconMiniEventItem4, AssetManager.GetInstance().eventItemGoldHammerPhoto, "FOUND " + reward + " GOLD HAMMERS", "Exchange these for rewards points to claim your rewards!");
 			mainThread.AddNotification (notificationData);
 		}
 	}
@@ -285,7 +285,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 
 				// construction busy notice
 				if (tile.GetBuildingEndTime () <= 0.0f) {
-					mainThread.AddNotification(new NotificationData(0, "MAX " + 5 + " CONSTRUCTIONS", assetManager.iconMaterial, assetManager.failQuest2Photo, "TOO MANY CONSTRUCTIONS!!", "All of your survivors in this camp are preoccupied with other constructions. Try again later."));
+					mainThread.AddNotification(new NotificationData(NotificationData.TYPE_ERROR, "MAX " + 5 + " CONSTRUCTIONS", assetManager.iconMaterial, assetManager.failQuest2Photo, "TOO MANY CONSTRUCTIONS!!", "All of your survivors in this camp are preoccupied with other constructions. Try again later."));
 				}
 
 				AssetManager.PlayClickAltSFX();

@@ -217,7 +217,7 @@ public class TutorialScript : MonoBehaviour {
 					mainThread.AddFood(2500);
 					mainThread.AddNotification(
 						new NotificationData(
-							2,
+							NotificationData.TYPE_REWARD,
 							"HERE'S A REWARD!",
 							AssetManager.GetInstance().iconFood,
 							AssetManager.GetInstance().foodPhoto,
@@ -246,7 +246,7 @@ public class TutorialScript : MonoBehaviour {
 					mainThread.AddItem(101, 5);
 					mainThread.AddNotification(
 						new NotificationData(
-							2,
+							NotificationData.TYPE_REWARD,
 							"HERE'S A REWARD!",
 							AssetManager.GetInstance().iconBooster,
 							AssetManager.GetInstance().basicRadioPhoto,
@@ -282,7 +282,7 @@ public class TutorialScript : MonoBehaviour {
 					mainThread.AddFood(2500);
 					mainThread.AddNotification(
 						new NotificationData(
-							2,
+							NotificationData.TYPE_REWARD,
 							"HERE'S A REWARD!",
 							AssetManager.GetInstance().iconFood,
 							AssetManager.GetInstance().foodPhoto,
@@ -315,7 +315,7 @@ public class TutorialScript : MonoBehaviour {
 					mainThread.AddFood(5000);
 					mainThread.AddNotification(
 						new NotificationData(
-							2,
+							NotificationData.TYPE_REWARD,
 							"HERE'S A REWARD!",
 							AssetManager.GetInstance().iconFood,
 							AssetManager.GetInstance().foodPhoto,
@@ -356,7 +356,7 @@ public class TutorialScript : MonoBehaviour {
 
 					mainThread.AddNotification(
 						new NotificationData(
-							2,
+							NotificationData.TYPE_REWARD,
 							"HERE'S A REWARD!",
 							AssetManager.GetInstance().iconMaterial,
 							AssetManager.GetInstance().materialsPhoto,
@@ -395,7 +395,7 @@ public class TutorialScript : MonoBehaviour {
 
 					mainThread.AddNotification(
 						new NotificationData(
-							2,
+							NotificationData.TYPE_REWARD,
 							"HERE'S A REWARD!",
 							AssetManager.GetInstance().iconMaterial,
 							AssetManager.GetInstance().materialsPhoto,

@@ -60,13 +60,13 @@ public class BasicPopupScript : MonoBehaviour {
 			default:
 				dontShowButton.SetActive(true);
 				break;
-			case 0:
-			case 1:
-			case 2:
-			case 5:
-			case 6:
-			case 7:
-			case 8:
+			case NotificationData.TYPE_ERROR:
+			case NotificationData.TYPE_DEFAULT:
+			case NotificationData.TYPE_REWARD:
+			case NotificationData.TYPE_NEW_STUFF_UNLOCKED:
+			case NotificationData.TYPE_NEW_TECH_UNLOCKED:
+			case NotificationData.TYPE_NEW_TROPHY_UNLOCKED:
+			case NotificationData.TYPE_HELP:
 				dontShowButton.SetActive(false);
 				break;
 		}
