@@ -184,7 +184,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 	}
 
 	private void CheckMiniEvent(bool bNewBuilding) {
-		if ( mainThread.HasMiniEvent () && !mainThread.IsMiniEventComplete () && mainThread.GetMiniEventType() == 3) {
+		if ( mainThread.HasMiniEvent () && !mainThread.IsMiniEventComplete () && mainThread.GetMiniEventType() == MiniEventSceneScript.MINI_EVENT_TYPE_BUILDERS) {
 			int reward = 25;
 			if (bNewBuilding) {
 				reward = 100;
@@ -285,7 +285,7 @@ public class UpgradeBuildingMenuItem : MonoBehaviour {
 
 				// construction busy notice
 				if (tile.GetBuildingEndTime () <= 0.0f) {
-					mainThread.AddNotification(new NotificationData(NotificationData.TYPE_ERROR, "MAX " + 5 + " CONSTRUCTIONS", assetManager.iconMaterial, assetManager.failQuest2Photo, "TOO MANY CONSTRUCTIONS!!", "All of your survivors in this camp are preoccupied with other constructions. Try again later."));
+					mainThread.AddNotification(new NotificationData(NotificationData.TYPE_ERROR, "MAX " + UpgradeBuildingMenuPanel.MAX_CONSTRUCTIONS + " CONSTRUCTIONS", assetManager.iconMaterial, assetManager.failQuest2Photo, "TOO MANY CONSTRUCTIONS!!", "All of your survivors in this camp are preoccupied with other constructions. Try again later."));
 				}
 
 				AssetManager.PlayClickAltSFX();

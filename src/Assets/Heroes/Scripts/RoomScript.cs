@@ -167,8 +167,8 @@ public class RoomScript : MonoBehaviour {
 
 				mainThread.ComputeBattleTokens();
 
-				tokensText.text = mainThread.GetBattleTokens() + "/" + 200;
-				if (mainThread.GetBattleTokens() >= 200)
+				tokensText.text = mainThread.GetBattleTokens() + "/" + MainThread.MAX_BATTLE_TOKENS;
+				if (mainThread.GetBattleTokens() >= MainThread.MAX_BATTLE_TOKENS)
 				{
 					tokensCounterText.text = "MAXED OUT";
 				}
@@ -516,7 +516,7 @@ public class RoomScript : MonoBehaviour {
 
 	public void GoToHeroes() {
 		if (backCounter > 0) return;
-		if (mainThread.IsTutorialMode() && mainThread.GetTutorialState() < 10) {
+		if (mainThread.IsTutorialMode() && mainThread.GetTutorialState() < TutorialScript.STATE_GO_TO_TEAMS) {
 			return;
 		}
 		Cleanup();
