@@ -153,7 +153,7 @@ public class QuestMapEventSceneScript : MonoBehaviour
 			AssetManager.PlayClickAltSFX();
 			
 			AssetManager assetManager = AssetManager.GetInstance();
-			NotificationData notificationData = new NotificationData(0, "EVENT IS OVER", 
+			NotificationData notificationData = new NotificationData(NotificationData.TYPE_ERROR, "EVENT IS OVER", 
 																	 assetManager.iconMonsterPower, assetManager.failQuest2Photo, 
 																	 "EVENT HAS ENDED", "This event has already ended.");
 			BasicPopupScript popup = MainThread.MakeNotificationPopup(notificationData);
@@ -193,7 +193,7 @@ public class QuestMapEventSceneScript : MonoBehaviour
 		AssetManager.PlayClickAltSFX();
 		
 		AssetManager assetManager = AssetManager.GetInstance();
-		NotificationData notificationData = new NotificationData(0, "CONNECTION ERROR", 
+		NotificationData notificationData = new NotificationData(NotificationData.TYPE_ERROR, "CONNECTION ERROR", 
 																 assetManager.iconMonsterPower, assetManager.failQuest2Photo, 
 																 "SERVER IS UNAVAILABLE", "This feature requires a stable internet connection. Please check your internet, or try again later.");
 		BasicPopupScript popup = MainThread.MakeNotificationPopup(notificationData);
@@ -429,7 +429,7 @@ public class QuestMapEventSceneScript : MonoBehaviour
 			AssetManager.PlayAchievementAltSFX();
 			
 			AssetManager assetManager = AssetManager.GetInstance();
-			NotificationData notificationData = new NotificationData(1, "MAP CLEARED", 
+			NotificationData notificationData = new NotificationData(NotificationData.TYPE_DEFAULT, "MAP CLEARED", 
 																	 assetManager.iconMonsterPower, assetManager.newRoomPhoto, 
 																	 "GOT +" + pointsEarned + " EVENT POINTS", "Replay the map to keep on scoring more event points and collecting rewards!");
 			BasicPopupScript popup = MainThread.MakeNotificationPopup(notificationData);
@@ -502,7 +502,7 @@ public class QuestMapEventSceneScript : MonoBehaviour
 				AssetManager.PlayAchievementSFX();
 
 				//	Show notification.
-				NotificationData notificationData = new NotificationData(2, "BLUE NODE REWARD", 
+				NotificationData notificationData = new NotificationData(NotificationData.TYPE_REWARD, "BLUE NODE REWARD", 
 																		 assetManager.iconEventPoints, itemPhotoWon, 
 																		 itemMessage, "Your survivors found something valuable they could use!");
 				BasicPopupScript popup = MainThread.MakeNotificationPopup(notificationData);
@@ -600,7 +600,7 @@ public class QuestMapEventSceneScript : MonoBehaviour
 		AssetManager.PlayClickAltSFX();
 		
 		AssetManager assetManager = AssetManager.GetInstance();
-		NotificationData notificationData = new NotificationData(0, "CONNECTION ERROR", 
+		NotificationData notificationData = new NotificationData(NotificationData.TYPE_ERROR, "CONNECTION ERROR", 
 																 assetManager.iconMonsterPower, assetManager.failQuest2Photo, 
 																 "SERVER IS UNAVAILABLE", "This feature requires a stable internet connection. Please check your internet, or try again later.");
 		BasicPopupScript popup = MainThread.MakeNotificationPopup(notificationData);

@@ -476,7 +476,7 @@ public class ExploreScript : MonoBehaviour {
 					basicConfirm.gameObject.SetActive(true);
 					basicConfirm.Show(PurchaseGasRefill, null);
 			} else {
-				BasicPopupScript popup = MainThread.MakeNotificationPopup(0, "NOT ENOUGH GAS!", assets.iconGas, assets.failQuestPhoto, "YOU DON'T HAVE ENOUGH GAS", 
+				BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_ERROR, "NOT ENOUGH GAS!", assets.iconGas, assets.failQuestPhoto, "YOU DON'T HAVE ENOUGH GAS", 
 						"Try again later. You will replenish gas over time...");
 				popup.transform.SetParent(this.gameObject.transform);
 				popup.gameObject.SetActive(true);

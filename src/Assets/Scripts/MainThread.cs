@@ -1521,7 +1521,7 @@ public class MainThread : MonoBehaviour {
         desc += "!";
         string subtitle = offlineTime < 7 * 24 * 3600 ? "OFFLINE FOR " + formatLongTime((float)offlineTime) : "YOU WERE OFFLINE FOR A WHILE";
         AddNotification(new NotificationData(
-            2,
+            NotificationData.TYPE_REWARD,
             "RESOURCES COLLECTED!",
             assets.iconFood,
             assets.startQuestPhoto,
@@ -1566,7 +1566,7 @@ public class MainThread : MonoBehaviour {
             {
                 bShowingNotificationPopup = true;
                 NotificationData data = notifications[0];
-                if (data.type == 3)
+                if (data.type == NotificationData.TYPE_PERK)
                 {
                     AssetManager.PlayAchievementSFX();
                     NewSurvivorPopup popup = NewSurvivorPopup.GetInstance();
@@ -1579,7 +1579,7 @@ public class MainThread : MonoBehaviour {
                     popup.transform.localScale = Vector2.one;
                     popup.Show(OnHideNotificationPopup, HidePerksUnlocked);
                 }
-                else if (data.type == 4)
+                else if (data.type == NotificationData.TYPE_NEW_UNIT_UNLOCKED)
                 {
                     AssetManager.PlayAchievementSFX();
                     NewSurvivorPopup popup = NewSurvivorPopup.GetInstance();
@@ -1591,7 +1591,7 @@ public class MainThread : MonoBehaviour {
                 }
                 else
                 {
-                    if (data.type == 2)
+                    if (data.type == NotificationData.TYPE_REWARD)
                     {
                         AssetManager.PlayAchievementSFX();
                     }
@@ -1609,11 +1609,11 @@ public class MainThread : MonoBehaviour {
 
     private void OnDontShowNotificationPopup(int notificationType)
     {
-        if (notificationType == 4)
+        if (notificationType == NotificationData.TYPE_NEW_UNIT_UNLOCKED)
         {
             SetNewSurvivorNotificationsEnabled(false);
         }
-        else if (notificationType == 3)
+        else if (notificationType == NotificationData.TYPE_PERK)
         {
             SetPerksUnlockedNotificationsEnabled(false);
         }
@@ -3225,11 +3225,11 @@ public class MainThread : MonoBehaviour {
     public static BasicPopupScript MakeNotificationPopup(int notificationType, string title, Sprite titleIcon, Sprite portrait, string subTitle, string desc)
     {
         MainThread main = GetInstance();
-        if (!main.bShowPerksUnlockedNotifications && notificationType == 3)
+        if (!main.bShowPerksUnlockedNotifications && notificationType == NotificationData.TYPE_PERK)
         {
             return null;
         }
-        if (!main.bShowPerksUnlockedNotifications && notificationType == 4)
+        if (!main.bShowPerksUnlockedNotifications && notificationType == NotificationData.TYPE_NEW_UNIT_UNLOCKED)
         {
             return null;
         }
@@ -3540,7 +3540,7 @@ public class MainThread : MonoBehaviour {
         AssetManager.PlayClickAltSFX();
         AssetManager assets = AssetManager.GetInstance();
         AddNotification(new NotificationData(
-            0,
+            NotificationData.TYPE_ERROR,
             title,
             assets.iconMonsterPower,
             assets.failQuest2Photo,

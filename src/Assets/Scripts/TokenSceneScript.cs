@@ -420,7 +420,7 @@ public class TokenSceneScript : MonoBehaviour
 			{
 				AssetManager assetManager = AssetManager.GetInstance ();
 				mainThread.AddNotification(new NotificationData(
-					2,
+					NotificationData.TYPE_REWARD,
 					"GOT MOVE TOKENS",
 					assetManager.iconEventPoints,
 					assetManager.moveTokensPhoto,

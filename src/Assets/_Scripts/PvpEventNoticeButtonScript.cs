@@ -51,7 +51,7 @@ public class PvpEventNoticeButtonScript : MonoBehaviour {
 		if(now >= CURRENT_EVENT_STARTS_ON && now < CURRENT_EVENT_ENDS_ON) {
 			AssetManager.PlayClickSFX();
 			AssetManager assetManager = AssetManager.GetInstance();
-			BasicPopupScript msgPopup = MainThread.MakeNotificationPopup(1, "LIMITED EVENT NOTICE!", assetManager.iconTrophy, eventImage1, "CARNY CRIMINALS PVP EVENT",
+			BasicPopupScript msgPopup = MainThread.MakeNotificationPopup(NotificationData.TYPE_DEFAULT, "LIMITED EVENT NOTICE!", assetManager.iconTrophy, eventImage1, "CARNY CRIMINALS PVP EVENT",
 				"Join PVP Tournaments for a chance to win <color=#FF00FF>CARNY CAL</color> & <color=#FFFF00>POPCORN PIP</color>.\nAvailable only on JUNE 2018!");
 			msgPopup.transform.SetParent(mainThread.popupContainer.gameObject.transform);
 			msgPopup.popupPortrait.SetNativeSize();

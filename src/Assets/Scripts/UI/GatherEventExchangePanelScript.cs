@@ -154,7 +154,7 @@ public class GatherEventExchangePanelScript : MonoBehaviour
 
         AssetManager.PlayAchievementSFX();
 
-        var notificationData = new NotificationData(1, "EXCHANGE SUCCESS", assetManager.iconSuccess, assetManager.startQuestPhoto, "EARNED " + MainThread.formatLongCurrency(epEarned) + " EVENT POINTS!", "Keep on collecting more items and exchange them for awesome rewards!");
+        var notificationData = new NotificationData(NotificationData.TYPE_DEFAULT, "EXCHANGE SUCCESS", assetManager.iconSuccess, assetManager.startQuestPhoto, "EARNED " + MainThread.formatLongCurrency(epEarned) + " EVENT POINTS!", "Keep on collecting more items and exchange them for awesome rewards!");
 
         BasicPopupScript notif = MainThread.MakeNotificationPopup(notificationData);
 

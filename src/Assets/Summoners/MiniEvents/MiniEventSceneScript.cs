@@ -87,7 +87,7 @@ public class MiniEventSceneScript : MonoBehaviour {
 			Refresh ();
 			mainThread.HideNowLoading ();
             AssetManager a = AssetManager.GetInstance ();
-            NotificationData notifData = new NotificationData (0, "CONNECTION ERROR", a.iconMonsterPower, a.failQuest2Photo, "THIS EVENT IS OVER", "Come back later for more events and rewards!");
+            NotificationData notifData = new NotificationData (NotificationData.TYPE_ERROR, "CONNECTION ERROR", a.iconMonsterPower, a.failQuest2Photo, "THIS EVENT IS OVER", "Come back later for more events and rewards!");
             BasicPopupScript popup = MainThread.MakeNotificationPopup (notifData);
             popup.transform.SetParent (this.gameObject.transform);
             popup.gameObject.SetActive (true);
@@ -113,7 +113,7 @@ public class MiniEventSceneScript : MonoBehaviour {
 		mainThread.HideNowLoading ();
 		AssetManager.PlayClickAltSFX ();
 		AssetManager a = AssetManager.GetInstance ();
-		NotificationData notifData = new NotificationData (0, "CONNECTION ERROR", a.iconMonsterPower, a.failQuest2Photo, "SERVER IS UNAVAILABLE", "This feature requires a stable internet connection. Please check your internet, or try again later.");
+		NotificationData notifData = new NotificationData (NotificationData.TYPE_ERROR, "CONNECTION ERROR", a.iconMonsterPower, a.failQuest2Photo, "SERVER IS UNAVAILABLE", "This feature requires a stable internet connection. Please check your internet, or try again later.");
 		BasicPopupScript popup = MainThread.MakeNotificationPopup (notifData);
 		popup.transform.SetParent (this.gameObject.transform);
 		popup.gameObject.SetActive (true);
@@ -296,13 +296,13 @@ public class MiniEventSceneScript : MonoBehaviour {
 		AssetManager.PlayAchievementSFX ();
 		if (bHasUnclaimedRewards) {
 			mainThread.SetHasUnclaimedRewards (true);
-			NotificationData notifData = new NotificationData (1, "EXCHANGE SUCCESS", a.iconSuccess, a.newRoomPhoto, "YOU HAVE UNCLAIMED REWARDS!", "You have reached a milestone! Your rewards should show up in your inbox!");
+			NotificationData notifData = new NotificationData (NotificationData.TYPE_DEFAULT, "EXCHANGE SUCCESS", a.iconSuccess, a.newRoomPhoto, "YOU HAVE UNCLAIMED REWARDS!", "You have reached a milestone! Your rewards should show up in your inbox!");
 			BasicPopupScript popup = MainThread.MakeNotificationPopup (notifData);
 			popup.transform.SetParent (this.gameObject.transform);
 			popup.gameObject.SetActive (true);
 			popup.Show(new BasicPopupScript.BasicPopupCallback(Reload), null);
 		} else {
-			NotificationData notifData = new NotificationData (1, "EXCHANGE SUCCESS", a.iconSuccess, a.startQuestPhoto, "EARNED " + MainThread.formatLongCurrency (earnedPoints) + " REWARD POINTS!", "Keep on collecting more items and exchange them for awesome rewards!");
+			NotificationData notifData = new NotificationData (NotificationData.TYPE_DEFAULT, "EXCHANGE SUCCESS", a.iconSuccess, a.startQuestPhoto, "EARNED " + MainThread.formatLongCurrency (earnedPoints) + " REWARD POINTS!", "Keep on collecting more items and exchange them for awesome rewards!");
 			BasicPopupScript popup = MainThread.MakeNotificationPopup (notifData);
 			popup.transform.SetParent (this.gameObject.transform);
 			popup.gameObject.SetActive (true);

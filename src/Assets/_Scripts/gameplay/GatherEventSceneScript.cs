@@ -141,7 +141,7 @@ public class GatherEventSceneScript : MonoBehaviour
 		AssetManager.PlayClickAltSFX();
 		
 		AssetManager assetManager = AssetManager.GetInstance();
-		NotificationData notifData = new NotificationData(0, "CONNECTION ERROR", assetManager.iconMonsterPower, assetManager.failQuest2Photo, "SERVER IS UNAVAILABLE", "This feature requires a stable internet connection. Please check your internet, or try again later.");
+		NotificationData notifData = new NotificationData(NotificationData.TYPE_ERROR, "CONNECTION ERROR", assetManager.iconMonsterPower, assetManager.failQuest2Photo, "SERVER IS UNAVAILABLE", "This feature requires a stable internet connection. Please check your internet, or try again later.");
 		BasicPopupScript popup = MainThread.MakeNotificationPopup(notifData);
 		popup.transform.SetParent(this.gameObject.transform);
 		popup.gameObject.SetActive(true);

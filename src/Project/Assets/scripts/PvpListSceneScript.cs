@@ -180,7 +180,7 @@ public class PvpListSceneScript : MonoBehaviour
         AssetManager am = AssetManager.GetInstance();
 
         NotificationData nData = new NotificationData(
-            0,
+            NotificationData.TYPE_ERROR,
             "CONNECTION ERROR",
             am.iconMonsterPower,
             am.failQuest2Photo,

@@ -262,7 +262,7 @@ public class HeroSceneScript : MonoBehaviour
 		if (mainThread.IsTutorialMode() && mainThread.GetTutorialState() == 10) {
 			handPointer4.SetActive(true);
 
-			mainThread.AddNotification(new NotificationData(8, "HERO COLLECTION", AssetManager.GetInstance().iconAP, AssetManager.GetInstance().startQuestPhoto, 
+			mainThread.AddNotification(new NotificationData(NotificationData.TYPE_HELP, "HERO COLLECTION", AssetManager.GetInstance().iconAP, AssetManager.GetInstance().startQuestPhoto, 
 			                                                "LOOK FOR MORE HEROES", "Heroes add more Attack Power. Participate in tournaments for a chance to gain legendary heroes!"));
 		}
 		backCounter = 1f;

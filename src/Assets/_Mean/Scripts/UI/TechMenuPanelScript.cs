@@ -456,13 +456,13 @@ public class TechMenuPanelScript : MonoBehaviour {
 			}
 			
 			if (bIsUnlocked) {
-				BasicPopupScript popup = MainThread.MakeNotificationPopup(0, "NEED MORE TECH PLANS", planSprite, planPhoto, "NOT ENOUGH TECH PLANS", "Complete missions to obtain more TECH PLANS!");
+				BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_ERROR, "NEED MORE TECH PLANS", planSprite, planPhoto, "NOT ENOUGH TECH PLANS", "Complete missions to obtain more TECH PLANS!");
 				popup.transform.SetParent(this.gameObject.transform);
 				popup.gameObject.SetActive(true);
 				popup.Show(null,null);
 			}
 			else {
-				BasicPopupScript popup = MainThread.MakeNotificationPopup(0, "TECH UPGRADE LOCKED!", planSprite, planPhoto, "REQUIRES A PREVIOUS TECH", "You need to reach Lv."+data.techReqLevel+" "+techDB.GetTechData(data.techReqID).name.ToUpper()+" to research this technology.");
+				BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_ERROR, "TECH UPGRADE LOCKED!", planSprite, planPhoto, "REQUIRES A PREVIOUS TECH", "You need to reach Lv."+data.techReqLevel+" "+techDB.GetTechData(data.techReqID).name.ToUpper()+" to research this technology.");
 				popup.transform.SetParent(this.gameObject.transform);
 				popup.gameObject.SetActive(true);
 				popup.Show(null,null);

@@ -148,7 +148,7 @@ public class TrophyMenuItem : MonoBehaviour {
 	
 		if (mainThread.GetChemicals() < upgradeCost) {
 			AssetManager.PlayClickAltSFX();
-			BasicPopupScript popup = MainThread.MakeNotificationPopup(0, "NOT ENOUGH CHEMICAL X", assets.iconChemical,assets.failQuestPhoto, "NEEDS "+MainThread.formatShortCurrency(upgradeCost)+" CHEMICAL X", "Start a new colony in order to gain more Chemical X.");
+			BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_ERROR, "NOT ENOUGH CHEMICAL X", assets.iconChemical,assets.failQuestPhoto, "NEEDS "+MainThread.formatShortCurrency(upgradeCost)+" CHEMICAL X", "Start a new colony in order to gain more Chemical X.");
 			popup.transform.SetParent(this.trophyPanel.gameObject.transform);
 			popup.gameObject.SetActive(true);
 			popup.Show(null,null);

@@ -272,7 +272,7 @@ public class BuyGemsPanel : MonoBehaviour
 			AssetManager.PlayClickAltSFX();
 			mainThread.AddNotification(
 				new NotificationData(
-					0,
+					NotificationData.TYPE_ERROR,
 					"NOT ENOUGH GEMS",
 					assetManager.iconGem,
 					assetManager.freeGemsPhoto,

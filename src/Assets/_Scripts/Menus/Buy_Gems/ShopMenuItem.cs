@@ -52,7 +52,7 @@ public class ShopMenuItem : MonoBehaviour
 		}
 		mainThread.SaveData();
 
-		BasicPopupScript popup = MainThread.MakeNotificationPopup(2, "PURCHASE SUCCESSFUL", assetManager.iconGem, photo, "GOT " + NAMES[shopItemID].ToUpper() + "!", "Spent " + COSTS[shopItemID] + " gems.");
+		BasicPopupScript popup = MainThread.MakeNotificationPopup(NotificationData.TYPE_REWARD, "PURCHASE SUCCESSFUL", assetManager.iconGem, photo, "GOT " + NAMES[shopItemID].ToUpper() + "!", "Spent " + COSTS[shopItemID] + " gems.");
 		popup.transform.SetParent(container.transform);
 		popup.gameObject.SetActive(true);
 		popup.Show();

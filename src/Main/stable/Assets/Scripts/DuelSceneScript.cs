@@ -433,7 +433,7 @@ public class DuelSceneScript : MonoBehaviour
 			if(moveTokensFound > 0)
 			{
 				AssetManager assetManager = AssetManager.GetInstance();
-				mThread.AddNotification(new NotificationData(2, "GOT MOVE TOKENS", assetManager.iconEventPoints, assetManager.moveTokensPhoto, "FOUND " + MainThread.formatLongCurrency(moveTokensFound) + " MOVE TOKENS", "Use these tokens to move around the map in the <color=#FF00FF>Biker's Revenge Event!</color>"));
+				mThread.AddNotification(new NotificationData(NotificationData.TYPE_REWARD, "GOT MOVE TOKENS", assetManager.iconEventPoints, assetManager.moveTokensPhoto, "FOUND " + MainThread.formatLongCurrency(moveTokensFound) + " MOVE TOKENS", "Use these tokens to move around the map in the <color=#FF00FF>Biker's Revenge Event!</color>"));
 				moveTokensFound = 0;
 			}
 		}

@@ -194,7 +194,7 @@ public class TrophyPanel : MonoBehaviour {
 			AssetManager.PlayClickAltSFX();
 
 			BasicPopupScript basicPopupScript;
-			basicPopupScript = MainThread.MakeNotificationPopup(0, // notification type
+			basicPopupScript = MainThread.MakeNotificationPopup(NotificationData.TYPE_ERROR, // notification type
 															"NEED MORE CHEMICAL X", // title
 															_assetManager.iconChemical, // titleIcon
 															_assetManager.failQuestPhoto, // portrait
@@ -326,7 +326,7 @@ public class TrophyPanel : MonoBehaviour {
 			AssetManager.PlayClickSFX();
 
 			BasicPopupScript basicPopupScript;
-			basicPopupScript = MainThread.MakeNotificationPopup(0, // notification type
+			basicPopupScript = MainThread.MakeNotificationPopup(NotificationData.TYPE_ERROR, // notification type
 															"NOT ENOUGH GEMS", // title
 															_assetManager.iconGem, // titleIcon
 															_assetManager.freeGemsPhoto, // portrait
