@@ -1680,34 +1680,34 @@ public class MainThread : MonoBehaviour {
             int trophyID = trophy.Key;
             int level = trophy.Value;
             TrophyData trophyData = trophyDB.GetTrophyData(trophyID);
-            if (trophyData == null || trophyData.subType != 10) { continue; }
+            if (trophyData == null || trophyData.subType != TrophyData.SUBTYPE_STORAGE) { continue; }
             bonusTrophyStoragePowerMultiplier += trophyData.GetPower(level);
         }
         ts *= 1 + bonusTrophyStoragePowerMultiplier;
 
-        if (teamData.HasPower(2)) { ftick += teamData.GetPowerValue(2) * (GAME_TICK / 60); }
-        if (teamData.HasPower(3)) { mtick += teamData.GetPowerValue(3) * ((5 * GAME_TICK) / 60); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_FOOD_PER_MIN_FLAT)) { ftick += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_FOOD_PER_MIN_FLAT) * (GAME_TICK / 60); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_MATERIALS_PER_MIN_FLAT)) { mtick += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_MATERIALS_PER_MIN_FLAT) * ((5 * GAME_TICK) / 60); }
 
         maxEnergy = 30;
         maxEnergy += (int)TechData.GetAdditiveBonus(2);
-        if (teamData.HasPower(4)) { maxEnergy += (int)teamData.GetPowerValue(4); }
-        if (teamData.HasPower(9)) { maxEnergy += (int)teamData.GetPowerValue(9); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_GAS)) { maxEnergy += (int)teamData.GetPowerValue(HeroData.POWER_PLUS_GAS); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_GAS_ICE)) { maxEnergy += (int)teamData.GetPowerValue(HeroData.POWER_PLUS_GAS_ICE); }
 
         double teamAttackPowerMultiplier = teamData.GetTeamAttackPowerMultiplier();
-        if (teamData.HasPower(6)) { teamAttackPowerMultiplier *= 1 + teamData.GetPowerValue(6); }
-        if (teamData.HasPower(0)) { tap += teamData.GetPowerValue(0); }
-        if (teamData.HasPower(10)) { tap += teamData.GetPowerValue(10); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TEAM_AP_PERCENT)) { teamAttackPowerMultiplier *= 1 + teamData.GetPowerValue(HeroData.POWER_PLUS_TEAM_AP_PERCENT); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_AP_FLAT)) { tap += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_AP_FLAT); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_AP_FLAT_ICE)) { tap += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_AP_FLAT_ICE); }
         tap *= 1 + teamAttackPowerMultiplier;
 
-        if (teamData.HasPower(13)) { tapBonus += teamData.GetPowerValue(13) * heroXpLevels.Count; }
-        if (teamData.HasPower(12)) { tapBonus += teamData.GetPowerValue(12) * (maxEnergy / 10); }
-        if (teamData.HasPower(7)) { tapBonus += teamData.GetPowerValue(7); }
-        if (teamData.HasPower(1)) { tsp += teamData.GetPowerValue(1); }
-        if (teamData.HasPower(14)) { tspBonus += teamData.GetPowerValue(14) * heroXpLevels.Count; }
-        if (teamData.HasPower(8)) { tspBonus += teamData.GetPowerValue(8); }
-        if (teamData.HasPower(18)) {
-            tapBonus += teamData.GetPowerValue(18);
-            tspBonus += teamData.GetPowerValue(18);
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_AP_PER_HERO)) { tapBonus += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_AP_PER_HERO) * heroXpLevels.Count; }
+        if (teamData.HasPower(HeroData.POWER_PLUS_GAS_ATTACK)) { tapBonus += teamData.GetPowerValue(HeroData.POWER_PLUS_GAS_ATTACK) * (maxEnergy / 10); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_AP_PERCENT)) { tapBonus += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_AP_PERCENT); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_SP_FLAT)) { tsp += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_SP_FLAT); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_SP_PER_HERO)) { tspBonus += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_SP_PER_HERO) * heroXpLevels.Count; }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_SP_PERCENT)) { tspBonus += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_SP_PERCENT); }
+        if (teamData.HasPower(HeroData.POWER_PLUS_TOTAL_AP_SP_PERCENT)) {
+            tapBonus += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_AP_SP_PERCENT);
+            tspBonus += teamData.GetPowerValue(HeroData.POWER_PLUS_TOTAL_AP_SP_PERCENT);
         }
 
         HeroDB heroDB = HeroDB.GetInstance();
@@ -2588,7 +2588,7 @@ public class MainThread : MonoBehaviour {
             TrophyData trophyData = trophyDB.GetTrophyData(trophyID);
             if (trophyData == null) { continue; }
             if (!trophyData.AffectsClass(data.classID)) { continue; }
-            if (trophyData.subType != 4) { continue; }
+            if (trophyData.subType != TrophyData.SUBTYPE_SPY_POWER) { continue; }
             bonusTrophyMulti += trophyData.GetPower(level);
         }
         
@@ -2627,7 +2627,7 @@ public class MainThread : MonoBehaviour {
             TrophyData trophyData = trophyDB.GetTrophyData(trophyID);
             if (trophyData == null) { continue; }
             if (!trophyData.AffectsClass(data.classID)) { continue; }
-            if (trophyData.subType != 3) { continue; }
+            if (trophyData.subType != TrophyData.SUBTYPE_ATTACK_POWER) { continue; }
             bonusTrophyMulti += trophyData.GetPower(level);
         }
 
@@ -2673,7 +2673,7 @@ public class MainThread : MonoBehaviour {
             TrophyData trophyData = trophyDB.GetTrophyData(trophyID);
             if (trophyData == null) { continue; }
             if (!trophyData.AffectsClass(data.classID)) { continue; }
-            if (trophyData.subType != 0) { continue; }
+            if (trophyData.subType != TrophyData.SUBTYPE_TAP) { continue; }
             bonusTrophyMulti += trophyData.GetPower(level);
         }
         return fptInBaseValue * (featureBonus + featureMultiplier + bonusTrophyMulti) + additive;
@@ -2712,7 +2712,7 @@ public class MainThread : MonoBehaviour {
             TrophyData trophyData = trophyDB.GetTrophyData(trophyID);
             if (trophyData == null) { continue; }
             if (!trophyData.AffectsClass(data.classID)) { continue; }
-            if (trophyData.subType != 1) { continue; }
+            if (trophyData.subType != TrophyData.SUBTYPE_FOOD) { continue; }
             bonusTrophyMulti += trophyData.GetPower(level);
         }
         return fptInBaseValue * (featureBonus + featureMultiplier + bonusTrophyMulti) + additive;
@@ -2751,7 +2751,7 @@ public class MainThread : MonoBehaviour {
             TrophyData trophyData = trophyDB.GetTrophyData(trophyID);
             if (trophyData == null) { continue; }
             if (!trophyData.AffectsClass(data.classID)) { continue; }
-            if (trophyData.subType != 2) { continue; }
+            if (trophyData.subType != TrophyData.SUBTYPE_MATERIALS) { continue; }
             bonusTrophyMulti += trophyData.GetPower(level);
         }
         return mptInBaseValue * (featureBonus + featureMultiplier + bonusTrophyMulti) + additive;
