@@ -160,8 +160,8 @@ public class HeroSceneScript : MonoBehaviour
 		}
 
 		mainThread.ComputeBattleTokens();
-		tokensText.text = mainThread.GetBattleTokens() + "/" + 200;
-		if (mainThread.GetBattleTokens() >= 200) {
+		tokensText.text = mainThread.GetBattleTokens() + "/" + MainThread.MAX_BATTLE_TOKENS;
+		if (mainThread.GetBattleTokens() >= MainThread.MAX_BATTLE_TOKENS) {
 			tokensCounterText.text = "MAXED OUT";
 		} else {
 			tokensCounterText.text = "NEXT IN " + MainThread.formatTinyTime(mainThread.GetNextBattleTokenIn());
