@@ -108,10 +108,10 @@ public class AvailableQuestMenuItem : MonoBehaviour {
 		//	Get Success Bonuses
 		switch(questData.classType)
 		{
-			case 1:	successBonusFromTech += (int) TechData.GetAdditiveBonus(1012); break; 
-			case 2:	successBonusFromTech += (int) TechData.GetAdditiveBonus(2012); break; 
-			case 3:	successBonusFromTech += (int) TechData.GetAdditiveBonus(3012); break; 
-			case 4:	successBonusFromTech += (int) TechData.GetAdditiveBonus(4012); break; 
+			case Utilities.CLASS_HARVESTER:	successBonusFromTech += (int) TechData.GetAdditiveBonus(1012); break; 
+			case Utilities.CLASS_BUILDER:	successBonusFromTech += (int) TechData.GetAdditiveBonus(2012); break; 
+			case Utilities.CLASS_GUARDIAN:	successBonusFromTech += (int) TechData.GetAdditiveBonus(3012); break; 
+			case Utilities.CLASS_SCAVENGER:	successBonusFromTech += (int) TechData.GetAdditiveBonus(4012); break; 
 		}
 		successBonusFromTech += (int) TechData.GetAdditiveBonus(3011); //	SUCCESS BONUS
 		

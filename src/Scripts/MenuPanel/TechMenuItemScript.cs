@@ -49,23 +49,23 @@ public class TechMenuItemScript : MonoBehaviour {
 
         switch (classType)
         {
-            case 0:
+            case Utilities.CLASS_LEADER:
                 this.currentCash = mainThread.GetTealTechPlans();
                 break;
 
-            case 3:
+            case Utilities.CLASS_GUARDIAN:
                 this.currentCash = mainThread.GetRedTechPlans();
                 break;
 
-            case 2:
+            case Utilities.CLASS_BUILDER:
                 this.currentCash = mainThread.GetBlueTechPlans();
                 break;
 
-            case 1:
+            case Utilities.CLASS_HARVESTER:
                 this.currentCash = mainThread.GetGreenTechPlans();
                 break;
 
-            case 4:
+            case Utilities.CLASS_SCAVENGER:
                 this.currentCash = mainThread.GetPinkTechPlans();
                 break;
         }
@@ -143,23 +143,23 @@ public class TechMenuItemScript : MonoBehaviour {
 
         switch (this.classType)
         {
-            case 0:
+            case Utilities.CLASS_LEADER:
                 this.costIcon.sprite = assetManager.iconTealTechPlan;
                 break;
 
-            case 3:
+            case Utilities.CLASS_GUARDIAN:
                 this.costIcon.sprite = assetManager.iconRedTechPlan;
                 break;
 
-            case 2:
+            case Utilities.CLASS_BUILDER:
                 this.costIcon.sprite = assetManager.iconBlueTechPlan;
                 break;
 
-            case 1:
+            case Utilities.CLASS_HARVESTER:
                 this.costIcon.sprite = assetManager.iconGreenTechPlan;
                 break;
 
-            case 4:
+            case Utilities.CLASS_SCAVENGER:
                 this.costIcon.sprite = assetManager.iconPinkTechPlan;
                 break;
         }

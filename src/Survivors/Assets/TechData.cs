@@ -288,7 +288,7 @@ public class TechData
 				double value1 = Math.Round(data.GetPower (techLevel) * 100);
 				double value2 = Math.Round(data.GetPower (techLevel + 1) * 100);
 
-				if (classID == 0)
+				if (classID == Utilities.CLASS_LEADER)
 					powerText.text = "+" + MainThread.formatShortCurrency(value1) + "% / tap " + (bShowNextLevel ? "<color=#00FF00>=> +" + MainThread.formatShortCurrency(value2) + "% / tap</color>" : string.Empty);
 				else
 					powerText.text = "+" + MainThread.formatShortCurrency(value1) + "% / min " + (bShowNextLevel ? "<color=#00FF00>=> +" + MainThread.formatShortCurrency(value2) + "% / min</color>" : string.Empty);
