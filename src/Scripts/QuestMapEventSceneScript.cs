@@ -71,11 +71,11 @@ public class QuestMapEventSceneScript : MonoBehaviour
 
 		mapMarkerTweenHandler = new TweenHandler(mapMarker);
 
-		GameObject[] foundRooms = GameObject.FindGameObjectsWithTag("QuestMapNode");
+		GameObject[] foundNodes = GameObject.FindGameObjectsWithTag("QuestMapNode");
 		
-		for (int i=0; i<foundRooms.Length; i++)
+		for (int i=0; i<foundNodes.Length; i++)
 		{
-			nodes.Add(foundRooms[i].name, foundRooms[i]);
+			nodes.Add(foundNodes[i].name, foundNodes[i]);
 		}
 
 		PvpRewardInfoItem		.InitPool();
@@ -167,7 +167,7 @@ public class QuestMapEventSceneScript : MonoBehaviour
 		progressRanks = JSON.Parse(data["qmepr"].Value).AsObject;
 
 		double dateStart = Double.Parse(data["ds"].Value);
-		double dateEnd = Double.Parse(data["d"].Value);
+		double duration = Double.Parse(data["d"].Value);
 
 		bool isJoined = (Int32.Parse(data["j"].Value) > 0);
 

@@ -138,7 +138,7 @@ public class GatherEventExchangePanelScript : MonoBehaviour
 
         mainThread.AddItem(this.itemID, -numberOfItemsExchanged);
         
-        int epRefund = int.Parse(N["p"].Value);
+        int newPoints = int.Parse(N["p"].Value);
 
         int epEarned = int.Parse(N["pe"].Value);
 

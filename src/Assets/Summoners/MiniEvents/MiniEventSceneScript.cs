@@ -71,7 +71,7 @@ public class MiniEventSceneScript : MonoBehaviour {
 			return;
 		}
 		JSONClass returnData = JSONNode.Parse (resultData).AsObject;
-		double dateUpdated = double.Parse (returnData["st"].Value);
+		double serverTime = double.Parse (returnData["st"].Value);
 		double now = MathLibrary.GetNowInSeconds ();
 		string username = returnData ["u"].Value;
 
@@ -97,7 +97,7 @@ public class MiniEventSceneScript : MonoBehaviour {
 
 		this.progressRewards = JSONNode.Parse (returnData ["mepr"].Value).AsObject;
         double dateStarted = double.Parse(returnData["ds"].Value);
-        double dateEnded = double.Parse(returnData["d"].Value);
+        double duration = double.Parse(returnData["d"].Value);
         this.eventPoints = int.Parse(returnData["p"].Value);
         bEventComplete = this.eventPoints >= MAX_REWARD_POINTS;
 		Refresh ();
