@@ -158,12 +158,12 @@ public class TokenSceneScript : MonoBehaviour
 		int fp = int.Parse(json["fp"].Value);
 		int numOfFriends = int.Parse((string) json["nof"]);
 		
-		double localDayTime = double.Parse (json["fplr"].Value);
+		double fpLastRedeem = double.Parse (json["fplr"].Value);
 		double fpCollectCooldown = double.Parse (json["fpt"].Value);
 		double serverTime = double.Parse (json["syt"].Value);
 		
 		double localTime = MathLibrary.GetNowInSeconds ();
-		double fpCollectTime = MathLibrary.AdjustToLocalTime (localTime, serverTime, localDayTime);
+		double fpCollectTime = MathLibrary.AdjustToLocalTime (localTime, serverTime, fpLastRedeem);
 		
 		numOfFriendsText.text = Math.Min (50, numOfFriends) + "/50 FRIENDS";
 		
@@ -821,12 +821,12 @@ public class TokenSceneScript : MonoBehaviour
 		int fp = int.Parse(json["fp"].Value);
 		int fpEarned = int.Parse(json["fpe"].Value);
 		
-		double localDayTime = double.Parse (json["fplr"].Value);
+		double fpLastRedeem = double.Parse (json["fplr"].Value);
 		double fpCollectCooldown = double.Parse (json["fpt"].Value);
 		double serverTime = double.Parse (json["syt"].Value);
 		
 		double localTime = MathLibrary.GetNowInSeconds ();
-		double fpCollectTime = MathLibrary.AdjustToLocalTime (localTime, serverTime, localDayTime);
+		double fpCollectTime = MathLibrary.AdjustToLocalTime (localTime, serverTime, fpLastRedeem);
 		
 		mainThread.SetFP (fp);
 		mainThread.SetFPCollectData (fpCollectTime, fpCollectCooldown);
