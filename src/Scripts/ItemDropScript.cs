@@ -94,8 +94,8 @@ public class ItemDropScript : MonoBehaviour {
 
 	public static ItemDropScript MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance ();
-		GameObject prefab = GameObject.Instantiate (assetManager.itemDropPrefab.gameObject);
-		ItemDropScript script = prefab.GetComponent<ItemDropScript>();
+		GameObject go = GameObject.Instantiate (assetManager.itemDropPrefab.gameObject);
+		ItemDropScript script = go.GetComponent<ItemDropScript>();
 		script.OnCreate ();
 		script.gameObject.SetActive (false);
 		script.gameObject.transform.SetParent(AssetManager.GetInstance ().gameObject.transform);

@@ -273,8 +273,8 @@ public class QuestLootMenuItem : MonoBehaviour {
 
 	private static QuestLootMenuItem MakeInstance() {
 		AssetManager assetManager = AssetManager.GetInstance ();
-		GameObject prefab = GameObject.Instantiate (assetManager.questLootMenuItemPrefab.gameObject);
-		QuestLootMenuItem script = prefab.GetComponent<QuestLootMenuItem>();
+		GameObject go = GameObject.Instantiate (assetManager.questLootMenuItemPrefab.gameObject);
+		QuestLootMenuItem script = go.GetComponent<QuestLootMenuItem>();
 		script.OnCreate ();
 		script.gameObject.SetActive (false);
 		script.gameObject.transform.SetParent(assetManager.transform);

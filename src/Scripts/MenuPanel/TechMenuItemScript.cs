@@ -33,7 +33,7 @@ public class TechMenuItemScript : MonoBehaviour {
     private TechData data;
     private double upgradeCost;
 
-    private double currentCash;
+    private double currentTechPlans;
 
     // Use this for initialization
     void Start () {
@@ -50,23 +50,23 @@ public class TechMenuItemScript : MonoBehaviour {
         switch (classType)
         {
             case Utilities.CLASS_LEADER:
-                this.currentCash = mainThread.GetTealTechPlans();
+                this.currentTechPlans = mainThread.GetTealTechPlans();
                 break;
 
             case Utilities.CLASS_GUARDIAN:
-                this.currentCash = mainThread.GetRedTechPlans();
+                this.currentTechPlans = mainThread.GetRedTechPlans();
                 break;
 
             case Utilities.CLASS_BUILDER:
-                this.currentCash = mainThread.GetBlueTechPlans();
+                this.currentTechPlans = mainThread.GetBlueTechPlans();
                 break;
 
             case Utilities.CLASS_HARVESTER:
-                this.currentCash = mainThread.GetGreenTechPlans();
+                this.currentTechPlans = mainThread.GetGreenTechPlans();
                 break;
 
             case Utilities.CLASS_SCAVENGER:
-                this.currentCash = mainThread.GetPinkTechPlans();
+                this.currentTechPlans = mainThread.GetPinkTechPlans();
                 break;
         }
 
@@ -183,7 +183,7 @@ public class TechMenuItemScript : MonoBehaviour {
         }
         else
         {
-            this.noticeBadge.SetActive(this.techLevel < 1 && this.currentCash >= this.upgradeCost);
+            this.noticeBadge.SetActive(this.techLevel < 1 && this.currentTechPlans >= this.upgradeCost);
         }
     }
 

@@ -393,9 +393,9 @@ public class HeroSceneScript : MonoBehaviour
 			return;
 		}
 
-		JSONClass rankings = JSONNode.Parse(json["r"].Value).AsObject;
-		for (int i = 0; i < rankings.Count; i ++) {
-			string result = rankings["r" + i].Value;
+		JSONClass heroXps = JSONNode.Parse(json["r"].Value).AsObject;
+		for (int i = 0; i < heroXps.Count; i ++) {
+			string result = heroXps["r" + i].Value;
 			string[] split = result.Split('#');
 
 			int servHeroID = int.Parse(split[0]);
